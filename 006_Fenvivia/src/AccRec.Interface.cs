@@ -1,0 +1,6 @@
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace Fenvivia
+{
+}
