@@ -173,18 +173,6 @@ namespace Fenvivia
         SideIsLeg2 = 3,
     }
 
-    public enum BrokerTimeJob
-    {
-        [Description("重建連線")]
-        Reconnect = 0,
-        [Description("重查委託")]
-        QueryOrders = 1,
-        [Description("強迫清除委託(國內)")]
-        ClearOrders = 2,
-        [Description("強迫清除委託(國外)")]
-        ClearForeignOrders = 3,
-    }
-
     public enum CreateBrokerOrderResult
     {
         Success = 0,

@@ -1,5 +1,4 @@
 namespace Fenvivia {
-    using Telnotra.ArWebApi.Library.Helpers;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -7,9 +6,6 @@ namespace Fenvivia {
     using System.Data;
     using System.Text;
     using System.Windows.Forms;
-    using Fenvivia.Widgets;
-
-    public enum LayoutType { None, Almedor, CTA, RenraRexOEM };
 
     public class TraderStrategyPanel:Form {
         private IContainer components;
