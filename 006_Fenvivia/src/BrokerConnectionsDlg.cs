@@ -9,7 +9,7 @@ namespace Fenvivia
     public partial class BrokerConnectionsDlg : Form
     {
         BrokerConnectionCreaters BrokerConnectionCreaters_;
-        BrokerConnectionTester BrokerConnectionTester_ = new BrokerConnectionTester();
+        BrokerConnectionTester2 BrokerConnectionTester_ { get { return BrokerConnectionTester2_; } }
         BrokerConnectionTester2 BrokerConnectionTester2_ = new BrokerConnectionTester2();
         BrokerTimeJobDlg BrokerTimeJobDlg_ = new BrokerTimeJobDlg();
         /// <summary>
