@@ -293,6 +293,39 @@ namespace SorApi
 
         #endregion
 
+        /// <summary>
+        /// Wraps the native client: the wrapper gets its own handle over the client, whose
+        /// callbacks raise this wrapper's events beside the client's own callbacks. Call
+        /// ReleaseSorCli before disposing a wrapper over a client owned elsewhere.
+        /// </summary>
+        public unsafe SorClient(CSorClient* cli)
+        {
+            Events_ = new TSorClientEvents();
+            Events_.OnSorConnect = (s, u, errmsg) => RaiseOnSorConnectEvent(errmsg);
+            Events_.OnSorApReady = (s, u) => RaiseOnSorApReadyEvent();
+            Events_.OnSorTaskResult = (s, u, r) => RaiseOnSorTaskResultEvent(r);
+            Events_.OnSorChgPassResult = (s, u, user, result) => RaiseOnSorChgPassResultEvent(user, result);
+            Events_.OnSorRequestAck = (s, u, code, result) => RaiseOnSorRequestAckEvent(code, result);
+            Events_.OnSorReport = (s, u, result) => RaiseOnSorReportEvent(result);
+            Events_.OnSorUnknownMsgCode = (s, u, code, pk, sz) => RaiseOnSorUnknownMsgCodeEvent(code, pk, sz);
+            Events_.OnSorClientDelete = (s, u) => RaiseOnSorClientDeleteEvent();
+            Aux_ = Module1.CSorClientAux_New(cli, Events_, null);
+        }
+        private TSorClientEvents Events_;
+
+        /// <summary>
+        /// Sends a request text under msgCode (128 = task request); returns the request number,
+        /// 0 when it was not sent. The text is encoded with the system ANSI code page.
+        /// </summary>
+        public unsafe uint SendSorRequest(uint msgCode, string reqstr)
+        {
+            byte[] bytes = System.Text.Encoding.Default.GetBytes((reqstr ?? string.Empty) + "\0");
+            fixed (byte* p = bytes)
+            {
+                return Module1.CSorClient_SendSorRequest((CSorClient*)Aux_, msgCode, (sbyte*)p);
+            }
+        }
+
         #region IDisposable Members
 
 

@@ -17,5 +17,10 @@ namespace SorApi
         {
             Impl_ = cProp;
         }
+
+        public unsafe string DisplayText
+        {
+            get { return new string(Module1.CSorProperties_DisplayText((CSorProperties*)Impl_)); }
+        }
     }
 }

@@ -18,5 +18,23 @@ namespace SorApi
         {
             Impl_ = cTaskResult;
         }
+
+        public unsafe string WorkID
+        {
+            get { return new string(Module1.CSorTaskResult_WorkID((CSorTaskResult*)Impl_)); }
+        }
+
+        public unsafe uint TablesCount
+        {
+            get { return Module1.CSorTaskResult_TablesCount((CSorTaskResult*)Impl_); }
+        }
+
+        /// <summary>
+        /// An index past the last table gives a table whose IsInvalid is true.
+        /// </summary>
+        public unsafe SorTable IndexTable(uint index)
+        {
+            return new SorTable(Module1.CSorTaskResult_IndexTable((CSorTaskResult*)Impl_, index));
+        }
     }
 }
