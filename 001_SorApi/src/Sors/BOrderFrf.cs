@@ -85,5 +85,14 @@ namespace Sors
             BrokerOrder ord = new BOrderFrf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType, 0);
             return ord;
         }
+
+        public override unsafe string SendNewOrder(TSorClient* sorcli)
+        {
+            return SendOrdReq(sorcli, true, ESorAccMkt.esorAccFrFut, SymbID_, ExchgID_, TIF_char_);
+        }
+        public override unsafe string SendCancel(TSorClient* sorcli)
+        {
+            return SendOrdReq(sorcli, false, ESorAccMkt.esorAccFrFut, SymbID_, ExchgID_, TIF_char_);
+        }
     }
 }

@@ -85,5 +85,14 @@ namespace Sors
             BrokerOrder ord = new BOrderTwf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
             return ord;
         }
+
+        public override unsafe string SendNewOrder(TSorClient* sorcli)
+        {
+            return SendOrdReq(sorcli, true, ESorAccMkt.esorAccTwFut, TwfSymbID_, string.Empty, TIF_char_);
+        }
+        public override unsafe string SendCancel(TSorClient* sorcli)
+        {
+            return SendOrdReq(sorcli, false, ESorAccMkt.esorAccTwFut, TwfSymbID_, string.Empty, TIF_char_);
+        }
     }
 }

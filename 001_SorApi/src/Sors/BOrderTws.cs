@@ -40,5 +40,17 @@ namespace Sors
             BrokerOrder ord = new BOrderTws(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
             return ord;
         }
+
+        /// <summary>
+        /// Market orders go with TIF 'I' and all other price types 'R'.
+        /// </summary>
+        public override unsafe string SendNewOrder(TSorClient* sorcli)
+        {
+            return SendOrdReq(sorcli, true, ESorAccMkt.esorAccTwStk, BrokerSymbolKey, string.Empty, (PriceType_ == (sbyte)'M') ? (sbyte)'I' : (sbyte)'R');
+        }
+        public override unsafe string SendCancel(TSorClient* sorcli)
+        {
+            return SendOrdReq(sorcli, false, ESorAccMkt.esorAccTwStk, BrokerSymbolKey, string.Empty, (PriceType_ == (sbyte)'M') ? (sbyte)'I' : (sbyte)'R');
+        }
     }
 }

@@ -27,6 +27,18 @@ namespace Sors
 		private class OrderCreaterTwf : BrokerOrderCreater
 		{
 			public OrderCreaterTwf() : base(Almedor.PELRATOR.TW.MarketLoader.TwFutSymbolMarket) { }
+			/// <summary>
+			/// Close gives a plain closing order; the other methods give the spread to the new
+			/// delivery month.
+			/// </summary>
+			public override BrokerOrder CreateRollOverOrder(IBrokerOrderOwner owner,
+				AccRec accRec, BrokerSymbol bsymb, int newDeliveryYYYYMM,
+				int qtyInventory, InventoryRollOverMethod method, OrderEType etype)
+			{
+				if (!this.SymbolMarket.HasAccMarket(accRec.AccMarket))
+					return null;
+				return new BOrderTwf(owner, accRec, bsymb, (method == InventoryRollOverMethod.Close) ? 0 : newDeliveryYYYYMM, qtyInventory, etype);
+			}
 			public override BrokerOrder CreateBrokerOrder(IBrokerOrderOwner owner,
 				AccRec accRec, BrokerSymbol bsymb, OrderPType ptype, double pri,
 				int qty, OrderEType etype, out CreateBrokerOrderResult result)
@@ -151,6 +163,17 @@ namespace Sors
 		private class OrderCreaterFrf : BrokerOrderCreater
 		{
 			public OrderCreaterFrf(SymbolMarket mkt) : base(mkt) { }
+			/// <summary>
+			/// The foreign futures order closes the inventory; the new delivery month is not used.
+			/// </summary>
+			public override BrokerOrder CreateRollOverOrder(IBrokerOrderOwner owner,
+				AccRec accRec, BrokerSymbol bsymb, int newDeliveryYYYYMM,
+				int qtyInventory, InventoryRollOverMethod method, OrderEType etype)
+			{
+				if (!this.SymbolMarket.HasAccMarket(accRec.AccMarket))
+					return null;
+				return new BOrderFrf(owner, accRec, bsymb, newDeliveryYYYYMM, qtyInventory, etype);
+			}
 			public override BrokerOrder CreateBrokerOrder(IBrokerOrderOwner owner,
 				AccRec accRec, BrokerSymbol bsymb, OrderPType ptype, double pri,
 				int qty, OrderEType etype, out CreateBrokerOrderResult result)
