@@ -66,19 +66,13 @@ namespace Fenvivia
         /// <summary>src 逐位元組與 key 循環 XOR; 再做一次即還原.</summary>
         public static byte[] XorEncrypt(byte[] key, byte[] src)
         {
-            byte[] rtn = new byte[src.Length];
-            for (int i = 0; i < src.Length; i++)
-            {
-                rtn[i] = (byte)(src[i] ^ key[i % key.Length]);
-            }
-            return rtn;
+            return ElsaVia.CodeLib.XorEncrypt(key, src);
         }
 
         /// <summary>get_SCode (Base64(XorEncrypt(UTF-8 key, UTF-8 value))) 的反向.</summary>
         public static string get_DCode(string key, string value)
         {
-            byte[] c = XorEncrypt(Encoding.UTF8.GetBytes(key), Convert.FromBase64String(value));
-            return Encoding.UTF8.GetString(c);
+            return ElsaVia.CodeLib.get_DCode(key, value);
         }
 
         /// <summary>登入成功後向站台取回使用者的策略; 基底不知有哪個站台, 有策略站台的 OEM 覆寫之.</summary>
