@@ -287,7 +287,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
             // logged as the reason.
             if (flds.Count == 1)
             {
-                conn.WriteLogMsg(MessageLevel.WARN, string.Format("twf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0u, 0u)));
+                conn.WriteLogMsg(MessageLevel.Warning, string.Format("twf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0u, 0u)));
                 return false;
             }
 
@@ -326,7 +326,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
             SorApi.SorFields flds = table.Fields;
             if (flds.Count == 1)
             {
-                conn.WriteLogMsg(MessageLevel.WARN, string.Format("frf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0u, 0u)));
+                conn.WriteLogMsg(MessageLevel.Warning, string.Format("frf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0u, 0u)));
                 return false;
             }
 

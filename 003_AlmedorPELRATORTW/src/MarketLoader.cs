@@ -108,7 +108,7 @@ namespace Almedor.PELRATOR.TW
             Loader_.Initialize(mktSupport);
             if (IsLogged_ == false && tradingCenter != null) {
                 IsLogged_ = true;
-                tradingCenter.WriteLogMsg(MessageLevel.Info, "Almedor.PELRATOR.TW: Markets initialized!");
+                tradingCenter.WriteLogMsg(MessageLevel.Information, "Almedor.PELRATOR.TW: Markets initialized!");
             }
         }
 
@@ -123,30 +123,30 @@ namespace Almedor.PELRATOR.TW
         }
         /// <summary>
         /// This builds the full order symbol. An empty string means the leg combination is not
-        /// supported. A same-kind option pair that is not a Spread returns null instead.
+        /// supported. A same-kind option pair that is not a SideIsLeg2 spread returns null instead.
         /// </summary>
         static public string GetTwFutSymbolIDFull(BrokerSymbol bsymb)
         {
             if (!bsymb.HasLeg2) {
                 return GetTwFutSymbolIDLeg1(bsymb);
             }
-            if (bsymb.Kind1 == BrokerSymbolKind.Futures) {
-                if (bsymb.Kind2 != BrokerSymbolKind.Futures)
+            if (bsymb.Kind1 == BrokerSymbolKind.Future) {
+                if (bsymb.Kind2 != BrokerSymbolKind.Future)
                     return string.Empty;
-                if (bsymb.Side2 == BrokerSymbolSide2.Spread) {
+                if (bsymb.Side2 == BrokerSymbolSide2.SideIsLeg2) {
                     // For a futures spread whose far leg has a later month and the same product,
                     // only leg 2's month code follows the '/'. Example: "XXXC4/E4".
                     if (bsymb.DeliveryYYYYMM2 > bsymb.DeliveryYYYYMM1) {
                         if (!string.IsNullOrEmpty(bsymb.SymbolID2) && bsymb.SymbolID != bsymb.SymbolID2)
                             return GetTwFutSymbolIDLeg1(bsymb) + '/' + GetTwFutSymbolIDLeg2(bsymb);
-                        return GetTwFutSymbolIDLeg1(bsymb) + '/' + ToTwFutCode(bsymb.DeliveryYYYYMM2, BrokerSymbolKind.Futures);
+                        return GetTwFutSymbolIDLeg1(bsymb) + '/' + ToTwFutCode(bsymb.DeliveryYYYYMM2, BrokerSymbolKind.Future);
                     }
                     return GetTwFutSymbolIDLeg1(bsymb) + '/' + GetTwFutSymbolIDLeg2(bsymb);
                 }
                 return string.Empty;
             }
             if (bsymb.Kind1 == bsymb.Kind2) {
-                if (bsymb.Side2 != BrokerSymbolSide2.Spread)
+                if (bsymb.Side2 != BrokerSymbolSide2.SideIsLeg2)
                     return null;
 
                 if (bsymb.DeliveryYYYYMM1 == bsymb.DeliveryYYYYMM2) {
@@ -180,7 +180,7 @@ namespace Almedor.PELRATOR.TW
                 return string.Empty;
 
             switch (bsymb.Side2) {
-                case BrokerSymbolSide2.AlterNative:
+                case BrokerSymbolSide2.SameSide:
                     if (bsymb.StrikePrice1 == bsymb.StrikePrice2)
                         return string.Format("{0}{1:D5}{2}:{3}",
                                              bsymb.SymbolID, bsymb.IntStrikePrice1, ToTwFutCode(bsymb.DeliveryYYYYMM1, bsymb.Kind1),
@@ -189,7 +189,7 @@ namespace Almedor.PELRATOR.TW
                                          bsymb.SymbolID, bsymb.IntStrikePrice1, ToTwFutCode(bsymb.DeliveryYYYYMM1, bsymb.Kind1),
                                          bsymb.IntStrikePrice2, ToTwFutCode(bsymb.DeliveryYYYYMM2, bsymb.Kind2));
 
-                case BrokerSymbolSide2.Spread:
+                case BrokerSymbolSide2.SideIsLeg2:
                     if (bsymb.StrikePrice1 != bsymb.StrikePrice2)
                         return string.Empty;
                     return string.Format("{0}{1:D5}{2}-{3}",
@@ -217,7 +217,7 @@ namespace Almedor.PELRATOR.TW
 
             char baseYear;
             switch (kind) {
-                case BrokerSymbolKind.Futures:
+                case BrokerSymbolKind.Future:
                     return string.Format("{0}{1}{2}", symbid, (char)(iMM + 'A' - 1), iYY);
                 case BrokerSymbolKind.Call:
                     baseYear = 'A';
@@ -282,7 +282,7 @@ namespace Almedor.PELRATOR.TW
             // 0, so the range check below rejects it.
             switch (value.Length) {
                 case 5: // 3DM1
-                    e.Kind_ = BrokerSymbolKind.Futures;
+                    e.Kind_ = BrokerSymbolKind.Future;
                     iMM = value[3] - 'A' + 1;
                     YY = value[4];
                     break;
@@ -291,7 +291,7 @@ namespace Almedor.PELRATOR.TW
                         return;
                     }
                     idx = 4;
-                    e.Kind_ = BrokerSymbolKind.Futures;
+                    e.Kind_ = BrokerSymbolKind.Future;
                     iMM = value[4] - 'A' + 1;
                     YY = value[5];
                     break;
@@ -300,14 +300,14 @@ namespace Almedor.PELRATOR.TW
                         return;
                     }
                     idx = 5;
-                    e.Kind_ = BrokerSymbolKind.Futures;
+                    e.Kind_ = BrokerSymbolKind.Future;
                     iMM = value[5] - 'A' + 1;
                     YY = value[6];
                     break;
                 case 8: // 3DM1/FDM1
                     if (value[5] == '/') {
-                        e.Side2_ = BrokerSymbolSide2.Spread;
-                        e.Kind2_ = BrokerSymbolKind.Futures;
+                        e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
+                        e.Kind2_ = BrokerSymbolKind.Future;
                         iMM2 = value[6] - 'A' + 1;
                         YY2 = value[7];
 
@@ -318,8 +318,8 @@ namespace Almedor.PELRATOR.TW
                     break;
                 case 9: // FI3DM1/FDM1
                     if (value[6] == '/') {
-                        e.Side2_ = BrokerSymbolSide2.Spread;
-                        e.Kind2_ = BrokerSymbolKind.Futures;
+                        e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
+                        e.Kind2_ = BrokerSymbolKind.Future;
                         iMM2 = value[7] - 'A' + 1;
                         YY2 = value[8];
                         goto case 6;
@@ -327,8 +327,8 @@ namespace Almedor.PELRATOR.TW
                     break;
                 case 10: // FI3DM01/FDM1
                     if (value[7] == '/') {
-                        e.Side2_ = BrokerSymbolSide2.Spread;
-                        e.Kind2_ = BrokerSymbolKind.Futures;
+                        e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
+                        e.Kind2_ = BrokerSymbolKind.Future;
                         iMM2 = value[8] - 'A' + 1;
                         YY2 = value[9];
                         goto case 7;
@@ -343,8 +343,8 @@ namespace Almedor.PELRATOR.TW
                     break;
                 case 11: // 3DM1/4DM2
                     if (value[5] == '/') {
-                        e.Side2_ = BrokerSymbolSide2.Spread;
-                        e.Kind2_ = BrokerSymbolKind.Futures;
+                        e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
+                        e.Kind2_ = BrokerSymbolKind.Future;
                         e.SymbolID2_ = value.Substring(6, 3);
                         iMM2 = value[9] - 'A' + 1;
                         YY2 = value[10];
@@ -352,17 +352,17 @@ namespace Almedor.PELRATOR.TW
                     }
                     break;
                 // Index 10 is the separator and the second leg's month and year follow it. Both
-                // '/' and '-' map to Spread, so a parsed symbol cannot show which one was used.
+                // '/' and '-' map to SideIsLeg2, so a parsed symbol cannot show which one was used.
                 case 13: // 3CM1:4PM1, 4CM1/6CM1, 4CM1-6CM1
                     switch (value[10]) {
                         case '/':
-                            e.Side2_ = BrokerSymbolSide2.Spread;
+                            e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
                             break;
                         case ':':
-                            e.Side2_ = BrokerSymbolSide2.AlterNative;
+                            e.Side2_ = BrokerSymbolSide2.SameSide;
                             break;
                         case '-':
-                            e.Side2_ = BrokerSymbolSide2.Spread;
+                            e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
                             break;
                         default:
                             return;
@@ -377,7 +377,7 @@ namespace Almedor.PELRATOR.TW
                     // Two strikes share one month code and year here, so both legs get the same
                     // delivery month and kind.
                     if (value[8] == '/') { // 3CFM1/FPM2
-                        e.Side2_ = BrokerSymbolSide2.Spread;
+                        e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
                         setOptMonth(value[14], out iMM, out e.Kind_);
                         YY = YY2 = value[15];
                         iMM2 = iMM;
@@ -385,7 +385,7 @@ namespace Almedor.PELRATOR.TW
                         double.TryParse(value.Substring(3, 5), out e.StrikePrice_);
                         double.TryParse(value.Substring(9, 5), out e.StrikePrice2_);
                     } else if (value[10] == '/') {
-                        e.Side2_ = BrokerSymbolSide2.Spread;
+                        e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
                         e.SymbolID2_ = value.Substring(11, 3);
                         setOptMonth(value[8], out iMM, out e.Kind_);
                         YY = value[9];
@@ -397,7 +397,7 @@ namespace Almedor.PELRATOR.TW
                     break;
                 case 18: // 3CM1:5CM1
                     if (value[10] == ':') {
-                        e.Side2_ = BrokerSymbolSide2.AlterNative;
+                        e.Side2_ = BrokerSymbolSide2.SameSide;
                         setOptMonth(value[16], out iMM2, out e.Kind2_);
                         YY2 = value[17];
                         double.TryParse(value.Substring(11, 5), out e.StrikePrice2_);
@@ -470,7 +470,7 @@ namespace Almedor.PELRATOR.TW
         void Initialize(MarketSupport mktSupport)
         {
             if ((mktSupport & MarketSupport.TwFut) != 0) {
-                InventoryForm.AddInvKindItem(InventoryKind.F);
+                InventoryForm.AddInvKindItem(InventoryKind.Net);
                 EMethodCreater_EAuto.Register();
                 EMethodCreater_DayTrade.Register();
                 EMethodCreater_ClearInv.Register();
@@ -480,58 +480,58 @@ namespace Almedor.PELRATOR.TW
                 // needs TwFutAccMarket_.Index.
                 if (TwFutAccMarket_ == null)
                     TwFutAccMarket_ = AccMarketManager.AddMarket(1, "TwFut", "期", "台期",
-                                                                 AccMarketFlags.Trading);
+                                                                 AccMarketFlags.HasExpired);
                 if (TwFutSymbolMarket_ == null)
                     TwFutSymbolMarket_ = SymbolMarketManager.AddMarket("TwFut", "台灣期貨", "台灣期貨",
-                                                                       SymbolMarketFlags.IsSupportHalfOrderType |
-                                                                       SymbolMarketFlags.IsSymbIndependent_GenerateFrom,
+                                                                       SymbolMarketFlags.HasExpited |
+                                                                       SymbolMarketFlags.AllowGroupOrder,
                                                                        TwFutAccMarket_.Index, "TWF");
             }
 
             if ((mktSupport & MarketSupport.TwStk) != 0) {
-                InventoryForm.AddInvKindItem(InventoryKind.S);
-                EMethodCreater.AddEMethodCreater(new EMethodCreater_EType("現股(集保)", OrderEType.S_IN));
+                InventoryForm.AddInvKindItem(InventoryKind.StockGn);
+                EMethodCreater.AddEMethodCreater(new EMethodCreater_EType("現股(集保)", OrderEType.StockGn));
                 if (TwStkAccMarket_ == null)
-                    TwStkAccMarket_ = AccMarketManager.AddMarket(0, "TwStk", "證", "台股", AccMarketFlags.StkTwCustody);
+                    TwStkAccMarket_ = AccMarketManager.AddMarket(0, "TwStk", "證", "台股", AccMarketFlags.Stock);
                 if (TwStkSymbolMarket_ == null)
                     TwStkSymbolMarket_ = SymbolMarketManager.AddMarket("TwStk", "台灣證券", "台灣證券",
-                                                                       SymbolMarketFlags.IsSymbolValid | SymbolMarketFlags.IsSymbIndependent_GenerateFrom,
+                                                                       SymbolMarketFlags.Stock | SymbolMarketFlags.AllowGroupOrder,
                                                                        TwStkAccMarket_.Index, "TW");
             }
 
             if ((mktSupport & MarketSupport.FrStk) != 0) {
                 if (FrStkAccMarket_ == null)
-                    FrStkAccMarket_ = AccMarketManager.AddMarket(2, "FrStk", "複", "外證", AccMarketFlags.StkTwCustody);
+                    FrStkAccMarket_ = AccMarketManager.AddMarket(2, "FrStk", "複", "外證", AccMarketFlags.Stock);
                 if (FrStkSymbolMarket_ == null)
                     FrStkSymbolMarket_ = SymbolMarketManager.AddMarket("FrStk", "國外證券", "國外證券",
-                                                                       SymbolMarketFlags.IsLargerHeadingDigit
-                                                                       | SymbolMarketFlags.IsSymbolCase2Valid2
-                                                                       | SymbolMarketFlags.UseStopMarketOrderType
-                                                                       | SymbolMarketFlags.IsSymbolValid
-                                                                       | SymbolMarketFlags.IsSymbIndependent_GenerateFrom,
+                                                                       SymbolMarketFlags.StopHold
+                                                                       | SymbolMarketFlags.StopLimit
+                                                                       | SymbolMarketFlags.StopMarket
+                                                                       | SymbolMarketFlags.Stock
+                                                                       | SymbolMarketFlags.AllowGroupOrder,
                                                                        FrStkAccMarket_.Index, string.Empty);
             }
 
             if ((mktSupport & MarketSupport.FrFut) != 0) {
                 if (FrFutAccMarket_ == null)
-                    FrFutAccMarket_ = AccMarketManager.AddMarket(3, "FrFut", "外", "外期", AccMarketFlags.Trading);
+                    FrFutAccMarket_ = AccMarketManager.AddMarket(3, "FrFut", "外", "外期", AccMarketFlags.HasExpired);
                 if (FrFutHSymbolMarket_ == null)
                     FrFutHSymbolMarket_ = SymbolMarketManager.AddMarket("FrFutH", "國外期貨", "國外期貨(不支援停止單)",
-                                                                        SymbolMarketFlags.IsSupportHalfOrderType
-                                                                        | SymbolMarketFlags.IsLargerHeadingDigit
-                                                                        | SymbolMarketFlags.IsSymbIndependent_GenerateFrom,
+                                                                        SymbolMarketFlags.HasExpited
+                                                                        | SymbolMarketFlags.StopHold
+                                                                        | SymbolMarketFlags.AllowGroupOrder,
                                                                         FrFutAccMarket_.Index, "LIFFE,OSE");
                 if (FrFutLSymbolMarket_ == null)
                     FrFutLSymbolMarket_ = SymbolMarketManager.AddMarket("FrFutL", "國外期貨L", "國外期貨(支援停止限價)",
-                                                                        SymbolMarketFlags.IsSupportHalfOrderType
-                                                                        | SymbolMarketFlags.IsSymbolCase2Valid2
-                                                                        | SymbolMarketFlags.IsSymbIndependent_GenerateFrom,
+                                                                        SymbolMarketFlags.HasExpited
+                                                                        | SymbolMarketFlags.StopLimit
+                                                                        | SymbolMarketFlags.AllowGroupOrder,
                                                                         FrFutAccMarket_.Index, "SGX,HKFE");
                 if (FrFutMSymbolMarket_ == null)
                     FrFutMSymbolMarket_ = SymbolMarketManager.AddMarket("FrFutM", "國外期貨M", "國外期貨(支援停止市價)",
-                                                                        SymbolMarketFlags.IsSupportHalfOrderType
-                                                                        | SymbolMarketFlags.UseStopMarketOrderType
-                                                                        | SymbolMarketFlags.IsSymbIndependent_GenerateFrom,
+                                                                        SymbolMarketFlags.HasExpited
+                                                                        | SymbolMarketFlags.StopMarket
+                                                                        | SymbolMarketFlags.AllowGroupOrder,
                                                                         FrFutAccMarket_.Index, string.Empty);
             }
         }
@@ -558,7 +558,7 @@ namespace Almedor.PELRATOR.TW
                             case '3':
                                 break;
                             case 'F':
-                                if (e.Symbol.Kind1 == BrokerSymbolKind.Futures) {
+                                if (e.Symbol.Kind1 == BrokerSymbolKind.Future) {
                                     e.Result = TwFutSymbolMarket_;
                                     return;
                                 }
@@ -574,7 +574,7 @@ namespace Almedor.PELRATOR.TW
                             case '2':
                             case '4':
                             case '5':
-                                if (e.Symbol.Kind1 == BrokerSymbolKind.Futures) {
+                                if (e.Symbol.Kind1 == BrokerSymbolKind.Future) {
                                     e.Result = TwFutSymbolMarket_;
                                     return;
                                 }
@@ -586,7 +586,7 @@ namespace Almedor.PELRATOR.TW
                         }
                         break;
                     case 4:
-                        if (symbid[0] == 'F' && symbid[1] == 'I' && e.Symbol.Kind1 == BrokerSymbolKind.Futures) {
+                        if (symbid[0] == 'F' && symbid[1] == 'I' && e.Symbol.Kind1 == BrokerSymbolKind.Future) {
                             e.Result = TwFutSymbolMarket_;
                             return;
                         }

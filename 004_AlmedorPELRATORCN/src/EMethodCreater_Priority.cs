@@ -33,102 +33,102 @@ namespace Almedor.PELRATOR.CN
                 Strategy.OrderEType etype, etype2, etypeIfFail;
                 switch (this.InvKind_)
                 {
-                case Strategy.InventoryKind.EodBuy:
-                case Strategy.InventoryKind.EodSell:
+                case Strategy.InventoryKind.SpcLongYd:
+                case Strategy.InventoryKind.SpcShortYd:
                     if (isBuy)
                     {
-                        sinvKind = Strategy.InventoryKind.EodSell;
-                        sinvKind2 = Strategy.InventoryKind.TodaySell;
+                        sinvKind = Strategy.InventoryKind.SpcShortYd;
+                        sinvKind2 = Strategy.InventoryKind.SpcShortTd;
                     }
                     else
                     {
-                        sinvKind = Strategy.InventoryKind.EodBuy;
-                        sinvKind2 = Strategy.InventoryKind.TodayBuy;
+                        sinvKind = Strategy.InventoryKind.SpcLongYd;
+                        sinvKind2 = Strategy.InventoryKind.SpcLongTd;
                     }
-                    etype = Strategy.OrderEType.Close_Eod;
-                    etype2 = Strategy.OrderEType.Close_Today;
-                    etypeIfFail = Strategy.OrderEType.Close;
+                    etype = Strategy.OrderEType.SpcCloseYesterday;
+                    etype2 = Strategy.OrderEType.SpcCloseToday;
+                    etypeIfFail = Strategy.OrderEType.Exit;
                     break;
-                case Strategy.InventoryKind.RoundHedgeTodayBuy:
-                case Strategy.InventoryKind.RoundHedgeTodaySell:
+                case Strategy.InventoryKind.ArbLongTd:
+                case Strategy.InventoryKind.ArbShortTd:
                     if (isBuy)
                     {
-                        sinvKind = Strategy.InventoryKind.RoundHedgeTodaySell;
-                        sinvKind2 = Strategy.InventoryKind.RoundHedgeEodSell;
+                        sinvKind = Strategy.InventoryKind.ArbShortTd;
+                        sinvKind2 = Strategy.InventoryKind.ArbShortYd;
                     }
                     else
                     {
-                        sinvKind = Strategy.InventoryKind.RoundHedgeTodayBuy;
-                        sinvKind2 = Strategy.InventoryKind.RoundHedgeEodBuy;
+                        sinvKind = Strategy.InventoryKind.ArbLongTd;
+                        sinvKind2 = Strategy.InventoryKind.ArbLongYd;
                     }
-                    etype = Strategy.OrderEType.RoundHedgeClose_Today;
-                    etype2 = Strategy.OrderEType.RoundHedgeClose_Eod;
-                    etypeIfFail = Strategy.OrderEType.RoundHedgeClose;
+                    etype = Strategy.OrderEType.ArbCloseToday;
+                    etype2 = Strategy.OrderEType.ArbCloseYesterday;
+                    etypeIfFail = Strategy.OrderEType.Exit;
                     break;
-                case Strategy.InventoryKind.RoundHedgeEodBuy:
-                case Strategy.InventoryKind.RoundHedgeEodSell:
+                case Strategy.InventoryKind.ArbLongYd:
+                case Strategy.InventoryKind.ArbShortYd:
                     if (isBuy)
                     {
-                        sinvKind = Strategy.InventoryKind.RoundHedgeEodSell;
-                        sinvKind2 = Strategy.InventoryKind.RoundHedgeTodaySell;
+                        sinvKind = Strategy.InventoryKind.ArbShortYd;
+                        sinvKind2 = Strategy.InventoryKind.ArbShortTd;
                     }
                     else
                     {
-                        sinvKind = Strategy.InventoryKind.RoundHedgeEodBuy;
-                        sinvKind2 = Strategy.InventoryKind.RoundHedgeTodayBuy;
+                        sinvKind = Strategy.InventoryKind.ArbLongYd;
+                        sinvKind2 = Strategy.InventoryKind.ArbLongTd;
                     }
-                    etype = Strategy.OrderEType.RoundHedgeClose_Eod;
-                    etype2 = Strategy.OrderEType.RoundHedgeClose_Today;
-                    etypeIfFail = Strategy.OrderEType.RoundHedgeClose;
+                    etype = Strategy.OrderEType.ArbCloseYesterday;
+                    etype2 = Strategy.OrderEType.ArbCloseToday;
+                    etypeIfFail = Strategy.OrderEType.Exit;
                     break;
-                case Strategy.InventoryKind.HedgeTodayBuy:
-                case Strategy.InventoryKind.HedgeTodaySell:
+                case Strategy.InventoryKind.HdgLongTd:
+                case Strategy.InventoryKind.HdgShortTd:
                     if (isBuy)
                     {
-                        sinvKind = Strategy.InventoryKind.HedgeTodaySell;
-                        sinvKind2 = Strategy.InventoryKind.HedgeEodSell;
+                        sinvKind = Strategy.InventoryKind.HdgShortTd;
+                        sinvKind2 = Strategy.InventoryKind.HdgShortYd;
                     }
                     else
                     {
-                        sinvKind = Strategy.InventoryKind.HedgeTodayBuy;
-                        sinvKind2 = Strategy.InventoryKind.HedgeEodBuy;
+                        sinvKind = Strategy.InventoryKind.HdgLongTd;
+                        sinvKind2 = Strategy.InventoryKind.HdgLongYd;
                     }
-                    etype = Strategy.OrderEType.HedgeClose_Today;
-                    etype2 = Strategy.OrderEType.HedgeClose_Eod;
-                    etypeIfFail = Strategy.OrderEType.HedgeClose;
+                    etype = Strategy.OrderEType.HdgCloseToday;
+                    etype2 = Strategy.OrderEType.HdgCloseYesterday;
+                    etypeIfFail = Strategy.OrderEType.Exit;
                     break;
-                case Strategy.InventoryKind.HedgeEodBuy:
-                case Strategy.InventoryKind.HedgeEodSell:
+                case Strategy.InventoryKind.HdgLongYd:
+                case Strategy.InventoryKind.HdgShortYd:
                     if (isBuy)
                     {
-                        sinvKind = Strategy.InventoryKind.HedgeEodSell;
-                        sinvKind2 = Strategy.InventoryKind.HedgeTodaySell;
+                        sinvKind = Strategy.InventoryKind.HdgShortYd;
+                        sinvKind2 = Strategy.InventoryKind.HdgShortTd;
                     }
                     else
                     {
-                        sinvKind = Strategy.InventoryKind.HedgeEodBuy;
-                        sinvKind2 = Strategy.InventoryKind.HedgeTodayBuy;
+                        sinvKind = Strategy.InventoryKind.HdgLongYd;
+                        sinvKind2 = Strategy.InventoryKind.HdgLongTd;
                     }
-                    etype = Strategy.OrderEType.HedgeClose_Eod;
-                    etype2 = Strategy.OrderEType.HedgeClose_Today;
-                    etypeIfFail = Strategy.OrderEType.HedgeClose;
+                    etype = Strategy.OrderEType.HdgCloseYesterday;
+                    etype2 = Strategy.OrderEType.HdgCloseToday;
+                    etypeIfFail = Strategy.OrderEType.Exit;
                     break;
-                case Strategy.InventoryKind.TodayBuy:
-                case Strategy.InventoryKind.TodaySell:
+                case Strategy.InventoryKind.SpcLongTd:
+                case Strategy.InventoryKind.SpcShortTd:
                 default:
                     if (isBuy)
                     {
-                        sinvKind = Strategy.InventoryKind.TodaySell;
-                        sinvKind2 = Strategy.InventoryKind.EodSell;
+                        sinvKind = Strategy.InventoryKind.SpcShortTd;
+                        sinvKind2 = Strategy.InventoryKind.SpcShortYd;
                     }
                     else
                     {
-                        sinvKind = Strategy.InventoryKind.TodayBuy;
-                        sinvKind2 = Strategy.InventoryKind.EodBuy;
+                        sinvKind = Strategy.InventoryKind.SpcLongTd;
+                        sinvKind2 = Strategy.InventoryKind.SpcLongYd;
                     }
-                    etype = Strategy.OrderEType.Close_Today;
-                    etype2 = Strategy.OrderEType.Close_Eod;
-                    etypeIfFail = Strategy.OrderEType.Close;
+                    etype = Strategy.OrderEType.SpcCloseToday;
+                    etype2 = Strategy.OrderEType.SpcCloseYesterday;
+                    etypeIfFail = Strategy.OrderEType.Exit;
                     break;
                 }
 

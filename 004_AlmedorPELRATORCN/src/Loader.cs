@@ -24,7 +24,7 @@ namespace Almedor.PELRATOR.CN
             if (!IsLogged_ && tradingCenter != null)
             {
                 IsLogged_ = true;
-                tradingCenter.WriteLogMsg(Strategy.MessageLevel.Info, "Almedor.PELRATOR.CN: Markets initialized!");
+                tradingCenter.WriteLogMsg(Strategy.MessageLevel.Information, "Almedor.PELRATOR.CN: Markets initialized!");
             }
         }
 
@@ -41,44 +41,44 @@ namespace Almedor.PELRATOR.CN
             if ((mktSupport & MarketSupport.CnStk) != 0)
             {
                 if (this.CnStkAccMarket_ == null)
-                    this.CnStkAccMarket_ = Strategy.AccMarketManager.AddMarket(4, "CnStk", "證", "陸股", Strategy.AccMarketFlags.CanCreateAccount);
+                    this.CnStkAccMarket_ = Strategy.AccMarketManager.AddMarket(4, "CnStk", "證", "陸股", Strategy.AccMarketFlags.Stock);
 
                 if (this.CnStkSymbolMarket_ == null)
-                    this.CnStkSymbolMarket_ = Strategy.SymbolMarketManager.AddMarket("CnStk", "大陸證券", "大陸證券", Strategy.SymbolMarketFlags.CanShortSell | Strategy.SymbolMarketFlags.StkKind, this.CnStkAccMarket_.Index, "CN");
+                    this.CnStkSymbolMarket_ = Strategy.SymbolMarketManager.AddMarket("CnStk", "大陸證券", "大陸證券", Strategy.SymbolMarketFlags.AllowGroupOrder | Strategy.SymbolMarketFlags.Stock, this.CnStkAccMarket_.Index, "CN");
 
             }
 
             if ((mktSupport & MarketSupport.CnFut) != 0)
             {
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.EodBuy);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.TodayBuy);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.EodSell);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.TodaySell);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.SpcLongYd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.SpcLongTd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.SpcShortYd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.SpcShortTd);
 
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.RoundHedgeEodBuy);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.RoundHedgeTodayBuy);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.RoundHedgeEodSell);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.RoundHedgeTodaySell);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.ArbLongYd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.ArbLongTd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.ArbShortYd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.ArbShortTd);
 
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HedgeEodBuy);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HedgeTodayBuy);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HedgeEodSell);
-                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HedgeTodaySell);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HdgLongYd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HdgLongTd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HdgShortYd);
+                Strategy.InventoryForm.AddInvKindItem(Strategy.InventoryKind.HdgShortTd);
 
-                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("投機平今優先", Strategy.InventoryKind.TodayBuy));
-                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("投機平昨優先", Strategy.InventoryKind.EodBuy));
+                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("投機平今優先", Strategy.InventoryKind.SpcLongTd));
+                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("投機平昨優先", Strategy.InventoryKind.SpcLongYd));
 
-                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套利平今優先", Strategy.InventoryKind.RoundHedgeTodayBuy));
-                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套利平昨優先", Strategy.InventoryKind.RoundHedgeEodBuy));
+                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套利平今優先", Strategy.InventoryKind.ArbLongTd));
+                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套利平昨優先", Strategy.InventoryKind.ArbLongYd));
 
-                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套保平今優先", Strategy.InventoryKind.HedgeTodayBuy));
-                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套保平昨優先", Strategy.InventoryKind.HedgeEodBuy));
+                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套保平今優先", Strategy.InventoryKind.HdgLongTd));
+                Strategy.EMethodCreater.AddEMethodCreater(new EMethodCreater_Priority("套保平昨優先", Strategy.InventoryKind.HdgLongYd));
 
                 if (this.CnFutAccMarket_ == null)
-                    this.CnFutAccMarket_ = Strategy.AccMarketManager.AddMarket(5, "CnFut", "期", "陸期", Strategy.AccMarketFlags.CanTradeFut);
+                    this.CnFutAccMarket_ = Strategy.AccMarketManager.AddMarket(5, "CnFut", "期", "陸期", Strategy.AccMarketFlags.HasExpired);
 
                 if (this.CnFutSymbolMarket_ == null)
-                    this.CnFutSymbolMarket_ = Strategy.SymbolMarketManager.AddMarket("CnFut", "大陸期貨", "大陸期貨", Strategy.SymbolMarketFlags.CanShortSell | Strategy.SymbolMarketFlags.IsFutOpt, this.CnFutAccMarket_.Index, "SHFE,CFFE,DCE,CZCE");
+                    this.CnFutSymbolMarket_ = Strategy.SymbolMarketManager.AddMarket("CnFut", "大陸期貨", "大陸期貨", Strategy.SymbolMarketFlags.AllowGroupOrder | Strategy.SymbolMarketFlags.HasExpited, this.CnFutAccMarket_.Index, "SHFE,CFFE,DCE,CZCE");
 
             }
         }
@@ -115,7 +115,7 @@ namespace Almedor.PELRATOR.CN
                 if (i == 0)
                 {
                     e.SymbolID_ = value;
-                    e.Kind_ = Strategy.BrokerSymbolKind.Stk;
+                    e.Kind_ = Strategy.BrokerSymbolKind.Stock;
                     e.SymbolMarket_ = CnStkSymbolMarket;
                     return;
                 }
@@ -170,7 +170,7 @@ namespace Almedor.PELRATOR.CN
                         e.Kind_ = Strategy.BrokerSymbolKind.Put;
                         break;
                     default:
-                        e.Kind_ = Strategy.BrokerSymbolKind.Fut;
+                        e.Kind_ = Strategy.BrokerSymbolKind.Future;
                         e.SymbolMarket_ = CnFutSymbolMarket;
                         return;
                 }
@@ -217,7 +217,7 @@ namespace Almedor.PELRATOR.CN
             string fmt;
             switch (bsymb.Kind1)
             {
-                case Strategy.BrokerSymbolKind.Fut:
+                case Strategy.BrokerSymbolKind.Future:
                     return bsymb.SymbolID + string.Format("{0:0000}", bsymb.DeliveryYYYYMM1 % 10000);
                 case Strategy.BrokerSymbolKind.Call:
                     fmt = "{0}{1:0000}-C-{2}";

@@ -156,7 +156,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
 			// text that is logged.
 			if (fields.Count == 1)
             {
-				conn.WriteLogMsg(MessageLevel.TraceWarning, string.Format("tws庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0, 0)));
+				conn.WriteLogMsg(MessageLevel.Warning, string.Format("tws庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0, 0)));
 				return false;
             }
 			fldSymb = fields.NameField("unikey");
@@ -190,7 +190,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
 			var fields = table.Fields;
 			if (fields.Count == 1)
             {
-				conn.WriteLogMsg(MessageLevel.TraceWarning, string.Format("twf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0, 0)));
+				conn.WriteLogMsg(MessageLevel.Warning, string.Format("twf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0, 0)));
 				return false;
             }
 			fldSymb = fields.NameField("SYMB");
@@ -247,7 +247,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
 			var fields = table.Fields;
 			if (fields.Count == 1)
             {
-				conn.WriteLogMsg(MessageLevel.TraceWarning, string.Format("frf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0, 0)));
+				conn.WriteLogMsg(MessageLevel.Warning, string.Format("frf庫存查詢失敗:{0}:{1}", acc.ToString(), table.RecordIndexField(0, 0)));
 				return false;
             }
 

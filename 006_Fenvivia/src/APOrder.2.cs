@@ -633,9 +633,9 @@ namespace Fenvivia
             sb.Append(this.APOrderID_);
             sb.Append(this.TimeCreated_.ToBinary());
 
-            // Order identity and original terms are written only for the New record type;
+            // Order identity and original terms are written only for the FullOrder record type;
             // RestoreNewAPOrder reads them back in this same order.
-            if (ptype == APOrderPersistentType.New)
+            if (ptype == APOrderPersistentType.FullOrder)
             {
                 sb.Append((int)this.OrderType_);
                 sb.Append(this.OrigOrder_.Acc_ != null ? this.OrigOrder_.Acc_.AccKey : string.Empty);

@@ -233,7 +233,7 @@ namespace Fenvivia
                                 // With deals reported on submit, inventory was booked before the
                                 // fill, so the still-open quantity of each working broker order is
                                 // taken back out.
-                                if (apOrder.OrderStatus >= APOrderStatus.UnknownCanceled)
+                                if (apOrder.OrderStatus >= APOrderStatus.Canceled)
                                 {
                                     foreach (BrokerOrder brokerOrder in apOrder.BrokerOrders)
                                     {
@@ -527,12 +527,12 @@ namespace Fenvivia
 				return null;
 			}
 
-			// Order type: group orders use Normal3 when the strategy groups Together, else
-			// Normal4; single-account orders use Normal1 when fills report the match price, else
-			// Normal2.
+			// Order type: group orders use GroupExact when the strategy groups Exact, else
+			// GroupLoose; single-account orders use SingleFilledMatchPrice when fills report the
+			// match price, else SingleFilledOrderPrice.
 			APOrder apOrder = new APOrder(this, apOrderID, ref SOrder, IsGroupOrder
-				? ((Strategy_.GroupOrderType == GroupOrderType.Together) ? APOrderType.Normal3 : APOrderType.Normal4)
-				: (Strategy_.IsFilledReportMatchPrice ? APOrderType.Normal1 : APOrderType.Normal2));
+				? ((Strategy_.GroupOrderType == GroupOrderType.Exact) ? APOrderType.GroupExact : APOrderType.GroupLoose)
+				: (Strategy_.IsFilledReportMatchPrice ? APOrderType.SingleFilledMatchPrice : APOrderType.SingleFilledOrderPrice));
 
 			foreach (AccQty acc in this.AccGroup_)
 			{

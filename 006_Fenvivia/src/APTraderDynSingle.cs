@@ -126,7 +126,7 @@ namespace Fenvivia
 			{
 				// Limit is one tick past the trigger. For example, with Price_ 100 and PriceStep
 				// 0.5, a bid gets 100.5 and an ask gets 99.5.
-				SOrder.StopLimitPrice_ = SOrder.Side_ == OrderSide.Bid ? SOrder.Price_ + Symbol_.PriceStep : SOrder.Price_ - Symbol_.PriceStep;
+				SOrder.StopLimitPrice_ = SOrder.Side_ == OrderSide.Buy ? SOrder.Price_ + Symbol_.PriceStep : SOrder.Price_ - Symbol_.PriceStep;
 			}
 
 			// Reset after every order, so the remembered type and stop-limit price only affect the

@@ -939,7 +939,7 @@ namespace Fenvivia
             {
                 foreach (BrokerOrder item in apOrder.BrokerOrders)
                 {
-                    if ((int)CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Debug))
+                    if ((int)CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Detail))
                     {
                         WriteLogMsg(MessageLevel.Information, String.Format("[{0}:{1}]border({2}) isWorkingOrder：{3} | OrderStaus：{4}_submitted",
                                                                                         apOrder.Owner.APTraderID,
@@ -956,7 +956,7 @@ namespace Fenvivia
             else
             {
                 //其他未正確紀錄左單的狀態,還是以 thisFilled 的方式 
-                if ((int)CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Debug))
+                if ((int)CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Detail))
                 {
                     WriteLogMsg(MessageLevel.Information, String.Format("[{0}:{1}]border({2}) isWorkingOrder：{3} | OrderStaus：{4}",
                                                                                     apOrder.Owner.APTraderID, 
@@ -1197,7 +1197,7 @@ namespace Fenvivia
                     break;
             }
             return string.Format("PlaceOrder({0} ${1}x{2} {3}) ",
-                                 SOrder.Side_ == BuySellType.Buy ? "B" : "S",
+                                 SOrder.Side_ == OrderSide.Buy ? "B" : "S",
                                  prcOrd,
                                  SOrder.Quantity_,
                                  SOrder.EType_);
@@ -1518,7 +1518,7 @@ namespace Fenvivia
                     case "FrStk": appOrd.Market = "RS"; break;
                 }
 
-                appOrd.bs = (aporder.Side == BuySellType.Buy) ? "B" : "S";
+                appOrd.bs = (aporder.Side == OrderSide.Buy) ? "B" : "S";
                 appOrd.orderPType = aporder.OrigPType.ToString();
 
                 appOrd.limitPrice = aporder.OrigPrice.ToString();
@@ -1618,7 +1618,7 @@ namespace Fenvivia
         #region 下單訊息
         private void appMsgSender_MsgNoticeEvent(string notice)
         {
-            if ((int)this.CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Debug)) this.WriteLogMsg(MessageLevel.Information, notice);
+            if ((int)this.CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Detail)) this.WriteLogMsg(MessageLevel.Information, notice);
 
         }
         #endregion
@@ -1830,7 +1830,7 @@ namespace Fenvivia
                 if (strategy.IsMkt2LimitBetter)
                 {
                     sb.Append(string.Format("，以參考價±【{0}】點執行 ", strategy.Mkt2LimitBetterStep));
-                    if (strategy.Mkt2LimitBetterAfter >= MktBetterAfter.ChgPriToLimit)
+                    if (strategy.Mkt2LimitBetterAfter >= MktBetterAfter.ChgPriToMarket)
                     {
                         sb.Append(string.Format("，【{0}】秒後，未成交數量自動【{1}】", strategy.Mkt2LimitBetterAfterSecs, strategy.Mkt2LimitBetterAfter == MktBetterAfter.ChgPriToMarket ? "改為市價單" : "刪單"));
                     }
@@ -1847,8 +1847,8 @@ namespace Fenvivia
 
             if (CommonSettings_.IsSMART_OCO)
             {
-                string smartoco = string.Format("[{0}]SMARTOCO 設定：委託穿價: 送單方式：【{1}】； 排序方式：【{2}】", apTraderID, CommonSettings_.SMART_OCO_Setting.TradeThroughSendAll ? "全送" : "送第一筆單", CommonSettings_.SMART_OCO_Setting.TradeThroughSortedType == SMART_OCO_SortedType.PriceFirst ? "價格優先" : CommonSettings_.SMART_OCO_Setting.TradeThroughSortedType == SMART_OCO_SortedType.Quantity ? "口數優先" : CommonSettings_.SMART_OCO_Setting.TradeThroughSortedType == SMART_OCO_SortedType.EntryType ? "進場優先" : "價格優先");
-                string smartoco1 = string.Format("[{0}]SMARTOCO 設定：委託未穿價: 送單方式：【{1}】； 排序方式：【{2}】", apTraderID, CommonSettings_.SMART_OCO_Setting.TradeNotThroughSendAll ? "全送" : "送第一筆單", CommonSettings_.SMART_OCO_Setting.TradeNotThroughSortedType == SMART_OCO_SortedType.PriceFirst ? "價格優先" : CommonSettings_.SMART_OCO_Setting.TradeNotThroughSortedType == SMART_OCO_SortedType.Quantity ? "口數優先" : CommonSettings_.SMART_OCO_Setting.TradeNotThroughSortedType == SMART_OCO_SortedType.EntryType ? "進場優先" : "價格優先");
+                string smartoco = string.Format("[{0}]SMARTOCO 設定：委託穿價: 送單方式：【{1}】； 排序方式：【{2}】", apTraderID, CommonSettings_.SMART_OCO_Setting.TradeThroughSendAll ? "全送" : "送第一筆單", CommonSettings_.SMART_OCO_Setting.TradeThroughSortedType == SMART_OCO_SortedType.Price ? "價格優先" : CommonSettings_.SMART_OCO_Setting.TradeThroughSortedType == SMART_OCO_SortedType.Quantity ? "口數優先" : CommonSettings_.SMART_OCO_Setting.TradeThroughSortedType == SMART_OCO_SortedType.EntryType ? "進場優先" : "價格優先");
+                string smartoco1 = string.Format("[{0}]SMARTOCO 設定：委託未穿價: 送單方式：【{1}】； 排序方式：【{2}】", apTraderID, CommonSettings_.SMART_OCO_Setting.TradeNotThroughSendAll ? "全送" : "送第一筆單", CommonSettings_.SMART_OCO_Setting.TradeNotThroughSortedType == SMART_OCO_SortedType.Price ? "價格優先" : CommonSettings_.SMART_OCO_Setting.TradeNotThroughSortedType == SMART_OCO_SortedType.Quantity ? "口數優先" : CommonSettings_.SMART_OCO_Setting.TradeNotThroughSortedType == SMART_OCO_SortedType.EntryType ? "進場優先" : "價格優先");
                 WriteLogMsg(MessageLevel.Information, smartoco);
                 WriteLogMsg(MessageLevel.Information, smartoco1);
             }

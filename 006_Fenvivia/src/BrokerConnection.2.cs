@@ -277,7 +277,7 @@ namespace Fenvivia{
         }
 
         protected void AdjQueryingRequestsCount(int adj) {
-            if (this.LogDetailFlag >= LogDetailFlag.Verbose)
+            if (this.LogDetailFlag >= LogDetailFlag.MoreDetail)
                 this.WriteLogMsg(MessageLevel.Information, "庫存查詢Count:" + adj);
             // When the count reaches zero or less, it is clamped to 0 and OnQueryEnd runs once for
             // the whole batch.

@@ -252,7 +252,7 @@ namespace Fenvivia {
             this.SetSubmitted(BrokerResultType.NewOrderReport);
             this.OrderStatus_ = (
                 this.OrigQuantity_ <= this.CanceledQuantity_ + this.FilledQuantity_
-            ) ? BrokerOrderStatus.FullFilled : BrokerOrderStatus.PtFilled;
+            ) ? BrokerOrderStatus.FullFilled : BrokerOrderStatus.PartFilled;
             if (this.Owner_ != null) this.Owner_.BrokerOrderFilled(this, thisFilled, thisAmount);
             if (this.Row_ != null) this.Row_.OnQtyChanged(this);
         }
@@ -275,7 +275,7 @@ namespace Fenvivia {
                         , thisCanceled
                         , (((this.Owner_ as Fenvivia.APOrder).IsChgByMC)
                             ? (this.ChgNewPtype) : ((this.ChgNewPri_ == double.MinValue)
-                                ? Fenvivia.OrderPType.Market : Fenvivia.OrderPType.Spec))
+                                ? Fenvivia.OrderPType.Market : Fenvivia.OrderPType.Limit))
                         , ChgNewPri_
                     );
                 }
@@ -800,47 +800,47 @@ namespace Fenvivia {
                     case OrderEType.SpcOpen:
                         //. 專屬組合開倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.SpecBuy : InventoryKind.SpecSell;
+                            ? InventoryKind.SpcLongTd : InventoryKind.SpcShortTd;
                         break;
                     case OrderEType.SpcCloseYesterday:
                         //. 專屬組合昨倉平倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.SpecSellClY : InventoryKind.SpecBuyClY;
+                            ? InventoryKind.SpcShortYd : InventoryKind.SpcLongYd;
                         break;
                     case OrderEType.SpcCloseToday:
                         //. 專屬組合當倉平倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.SpecSell : InventoryKind.SpecBuy;
+                            ? InventoryKind.SpcShortTd : InventoryKind.SpcLongTd;
                         break;
                     case OrderEType.ArbOpen:
                         //. 套利組合開倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.ArbiBuy : InventoryKind.ArbiSell;
+                            ? InventoryKind.ArbLongTd : InventoryKind.ArbShortTd;
                         break;
                     case OrderEType.ArbCloseYesterday:
                         //. 套利組合昨倉平倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.ArbiSellClY : InventoryKind.ArbiBuyClY;
+                            ? InventoryKind.ArbShortYd : InventoryKind.ArbLongYd;
                         break;
                     case OrderEType.ArbCloseToday:
                         //. 套利組合當倉平倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.ArbiSell : InventoryKind.ArbiBuy;
+                            ? InventoryKind.ArbShortTd : InventoryKind.ArbLongTd;
                         break;
                     case OrderEType.HdgOpen:
                         //. 保值組合開倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.HdgBuy : InventoryKind.HdgSell;
+                            ? InventoryKind.HdgLongTd : InventoryKind.HdgShortTd;
                         break;
                     case OrderEType.HdgCloseYesterday:
                         //. 保值組合昨倉平倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.HdgSellClY : InventoryKind.HdgBuyClY;
+                            ? InventoryKind.HdgShortYd : InventoryKind.HdgLongYd;
                         break;
                     case OrderEType.HdgCloseToday:
                         //. 保值組合當倉平倉
                         this.InvKind_ = (Side_ == OrderSide.Buy)
-                            ? InventoryKind.HdgSell : InventoryKind.HdgBuy;
+                            ? InventoryKind.HdgShortTd : InventoryKind.HdgLongTd;
                         break;
                     default:
                         //. OrderEType.Auto, OrderEType.DayTrade, OrderEType.Entry, OrderEType.Exit, OrderEType.StockInvGn
@@ -949,7 +949,7 @@ namespace Fenvivia {
             return ret;
         }
         /// <summary>由 GetPersistentString() 呼叫，衍生類別可再加入自己的欄位。</summary>
-        protected virtual void BuildPersistentString(PersistentBuilder sb) {
+        public virtual void BuildPersistentString(PersistentBuilder sb) {
             sb.Append(this.TimeCreated_.ToBinary());
             sb.Append((int)(this.OrderStatus_));
             sb.Append(this.StrOrigBS_);

@@ -142,6 +142,7 @@ namespace Fenvivia
         NoConnection = 0xFF000003L,
         NewOrderError = 0xFF000004L,
         AmendOrderError = 0xFF000005L,
+        OtherError = 0xFF000006L,
     }
 
     public enum BrokerResultType
@@ -262,6 +263,9 @@ namespace Fenvivia
         Almedor = 7,
         CTA = 8,
         None = 9,
+        YuantaOEM = 10,
+        DahChangOEM = 11,
+        JihSunOEM = 12,
     }
 
     public enum LogDetailFlag
@@ -306,6 +310,8 @@ namespace Fenvivia
         CTA = 28,
         MCTPMG = 29,
         None = 30,
+        YuantaMCTP = 31,
+        CathayMCTP = 32,
     }
 
     public enum MatchRptType
@@ -322,6 +328,9 @@ namespace Fenvivia
     {
         Information = 0,
         Warning = 1,
+        DataInvalid = 2,
+        DebugMsg = 3,
+        LogMsg = 4,
         Error = 0x22,
         ConnectMessage = 0x10,
         ConnectReady = 0x10,
@@ -517,6 +526,8 @@ namespace Fenvivia
         PS = 6,
         TallaLio = 7,
         Mega = 8,
+        MLKLink = 9,
+        NULL = -1,
     }
 
     [Flags]

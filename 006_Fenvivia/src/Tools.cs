@@ -15,7 +15,7 @@ namespace Fenvivia
     using System.Xml;
     using System.Xml.Serialization;
 
-    public class Tools
+    public static class Tools
     {
         private const string DefaultEncKey_ = "<ENCRYPTION_KEY>";
         public const double IV_Minimum = 0.0001;
@@ -1626,7 +1626,7 @@ namespace Fenvivia
             return (((dt.Year * 10000) + (dt.Month * 100)) + dt.Day);
         }
 
-        public static string GetDescription(Enum value)
+        public static string GetDescription(this Enum value)
         {
             string name = value.ToString();
             FieldInfo field = value.GetType().GetField(name);

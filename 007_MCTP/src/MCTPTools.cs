@@ -87,10 +87,10 @@ namespace MCTP
             {
                 case BrokerSymbolKind.Future:
                     return string.Format("{0}{1}{2}", symbid, (char)((monValue) + 65 - 1), yearVal);
-                case BrokerSymbolKind.CallOption:
+                case BrokerSymbolKind.Call:
                     start = 'A';
                     break;
-                case BrokerSymbolKind.PutOption:
+                case BrokerSymbolKind.Put:
                     start = 'M';
                     break;
                 default:

@@ -14,6 +14,9 @@ namespace SecuComp
         I_CN,
         I_OU,
         I_O,
-        I_C
+        I_C,
+        UID,
+        CN,
+        OU
     }
 }

@@ -44,7 +44,7 @@ namespace Sors
 
         /// <summary>
         /// A request number of zero means the send failed; otherwise it becomes the last request
-        /// number and the result is Ok with an empty message.
+        /// number and the result is Success with an empty message.
         /// </summary>
         protected unsafe string CheckSendRequest(UInt32 reqSeqNo, sbyte* fnName, BrokerResultType resultType)
         {
@@ -52,7 +52,7 @@ namespace Sors
             if (reqSeqNo != 0)
             {
                 LastReqSeqNo_ = reqSeqNo;
-                SetResult(BrokerResultCode.Ok, string.Empty, resultType);
+                SetResult(BrokerResultCode.Success, string.Empty, resultType);
                 return string.Empty;
             }
             else

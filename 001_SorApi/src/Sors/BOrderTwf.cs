@@ -18,7 +18,7 @@ namespace Sors
             TwfSymbID_ = Almedor.PELRATOR.TW.MarketLoader.GetTwFutSymbolIDFull(bsymb);
             if (newDeliveryYYYYMM != 0)
             {
-                TwfSymbID_ += "/" + Almedor.PELRATOR.TW.MarketLoader.ToTwFutCode(newDeliveryYYYYMM, BrokerSymbolKind.FUTURE);
+                TwfSymbID_ += "/" + Almedor.PELRATOR.TW.MarketLoader.ToTwFutCode(newDeliveryYYYYMM, BrokerSymbolKind.Future);
                 // For the spread, leg 2 keeps the original side and leg 1 takes the opposite, e.g.
                 // an original "B" gives leg 1 "S" and leg 2 "B".
                 StrBSCode2_ = StrOrigBS_;
@@ -35,7 +35,7 @@ namespace Sors
             TwfSymbID_ = Almedor.PELRATOR.TW.MarketLoader.GetTwFutSymbolIDFull(bsymb);
             if (newDeliveryYYYYMM != 0)
             {
-                TwfSymbID_ += "/" + Almedor.PELRATOR.TW.MarketLoader.ToTwFutCode(newDeliveryYYYYMM, BrokerSymbolKind.FUTURE);
+                TwfSymbID_ += "/" + Almedor.PELRATOR.TW.MarketLoader.ToTwFutCode(newDeliveryYYYYMM, BrokerSymbolKind.Future);
                 StrBSCode2_ = StrOrigBS_;
                 StrBSCode1_ = (StrBSCode2_ == "B") ? "S" : "B";
             }

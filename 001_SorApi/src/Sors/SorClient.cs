@@ -35,10 +35,10 @@ namespace Sors
 				// InvalidAccMarket and a null order, never an exception.
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					return new BOrderTwf(owner, accRec, bsymb, ptype, pri, qty, etype);
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 			public override BrokerOrder CreateOutsideOrder(IBrokerOrderOwner owner, string origOrderKey,
@@ -48,14 +48,14 @@ namespace Sors
 				BrokerOrder order = null;
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					order = new BOrderTwf(owner, accRec, bsymb, ptype, pri, qty, etype);
 					// The original key from outside the platform is set after construction so the
 					// order can be matched with the one already placed elsewhere.
 					order.OrigOrderKey = origOrderKey;
 					return order;
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 		}
@@ -69,10 +69,10 @@ namespace Sors
 			{
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					return new BOrderTws(owner, accRec, bsymb, ptype, pri, qty, etype);
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 			/// <summary>
@@ -90,12 +90,12 @@ namespace Sors
 				BrokerOrder order = null;
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					order = new BOrderTws(owner, accRec, bsymb, ptype, pri, qty, etype);
 					order.OrigOrderKey = origOrderKey;
 					return order;
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 		}
@@ -114,10 +114,10 @@ namespace Sors
 			{
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					return new BOrderCnf(owner, accRec, bsymb, ptype, pri, qty, etype);
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 			/// <summary>
@@ -134,12 +134,12 @@ namespace Sors
 				BrokerOrder order = null;
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					order = new BOrderCnf(owner, accRec, bsymb, ptype, pri, qty, etype);
 					order.OrigOrderKey = origOrderKey;
 					return order;
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 		}
@@ -157,12 +157,12 @@ namespace Sors
 			{
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					// The market flags go to the order so a foreign futures order carries the
 					// settings of the market it was created for.
 					return new BOrderFrf(owner, accRec, bsymb, ptype, pri, qty, etype, this.SymbolMarket.Flags);
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 			public override BrokerOrder CreateOutsideOrder(IBrokerOrderOwner owner, string origOrderKey, AccRec accRec,
@@ -171,12 +171,12 @@ namespace Sors
 				BrokerOrder order = null;
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
-					result = CreateBrokerOrderResult.Succeeded;
+					result = CreateBrokerOrderResult.Success;
 					order = new BOrderFrf(owner, accRec, bsymb, ptype, pri, qty, etype, this.SymbolMarket.Flags);
 					order.OrigOrderKey = origOrderKey;
 					return order;
 				}
-				result = CreateBrokerOrderResult.InvalidAccMarket;
+				result = CreateBrokerOrderResult.AccMarketError;
 				return null;
 			}
 		}

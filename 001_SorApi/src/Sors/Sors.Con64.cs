@@ -18,7 +18,7 @@ namespace Sors
 			int cumQty = Module1.atoi(cstrCumQty);
 			if (cumQty > 0)
 			{
-				border.SetOrderMatch(cumQty, Module1.strtod(cstrCumAmt, 0L), MatchRptType.MatReqNormal);
+				border.SetOrderMatch(cumQty, Module1.strtod(cstrCumAmt, 0L), MatchRptType.Summary);
 			}
 			// An empty remaining-quantity field means the report has no leaves value. The report
 			// is rejected only when that field is empty and no fill is reported.
@@ -139,7 +139,7 @@ namespace Sors
 			{
 				if (isSuccess)
 				{
-					brokerOrderAndRemove.SetResult(BrokerResultCode.RESCODE_SUCCESS, string.Empty, BrokerResultType.brkReqOrder);
+					brokerOrderAndRemove.SetResult(BrokerResultCode.Success, string.Empty, BrokerResultType.NewOrderResult);
 					brokerOrderAndRemove.OrigOrderKey = keyOrMsg;
 					if (brokerOrderAndRemove.IsWorkingOrder)
 					{
@@ -148,7 +148,7 @@ namespace Sors
 				}
 				else
 				{
-					brokerOrderAndRemove.SetResult(RequestRejectedCode, keyOrMsg, BrokerResultType.brkReqOrder);
+					brokerOrderAndRemove.SetResult(RequestRejectedCode, keyOrMsg, BrokerResultType.NewOrderResult);
 				}
 			}
 			// This runs on every ack, even for unknown ids, so the finish signal fires once
@@ -190,7 +190,7 @@ namespace Sors
 
 		public unsafe void OnSorTaskResultEvent(CSorClient* sender, void* userdata, CSorTaskResult* taskResult)
 		{
-			if (this.LogDetailFlag >= BrokerConApiLogDetailType.conApiLogDetailBytes)
+			if (this.LogDetailFlag >= LogDetailFlag.All)
 			{
 				string str = new string(Module1.CSorTaskResult_OrigResult(taskResult));
 				WriteLogMsg(MessageLevel.LogMsg, str);
@@ -247,7 +247,7 @@ namespace Sors
 
 		protected override void Reconnect()
 		{
-			this.SetConnectionState(BrokerConnectionState.conReconnecting, "Reconnecting...");
+			this.SetConnectionState(BrokerConnectionState.RetryConnecting, "Reconnecting...");
 			// Requests sent before the reconnect will get no ack, so their tracking is discarded.
 			this.SendingOrders_.Clear();
 			this.AccTDayOrderKeys_.Clear();
@@ -255,7 +255,7 @@ namespace Sors
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		protected override unsafe bool SendNewBrokerOrder(BrokerOrder order, ref string sendResult)
+		protected override unsafe bool SendNewBrokerOrder(BrokerOrder order, out string sendResult)
 		{
 			BOrder bOrder = order as BOrder;
 			bool result;
@@ -269,7 +269,7 @@ namespace Sors
 				sendResult = bOrder.SendNewOrder(this.SorClient_);
 				if (string.IsNullOrEmpty(sendResult))
 				{
-					if (bOrder.ResultCode != BrokerResultCode.RESCODE_SUCCESS)
+					if (bOrder.ResultCode != BrokerResultCode.Success)
 					{
 						result = false;
 					}
