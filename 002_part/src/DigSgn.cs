@@ -106,6 +106,26 @@ public class DigSgnCreater : DefaultDigSgnCreater
         get { return lastErr_; }
     }
 
+    //產生新單電子簽章
+    public override string SignNewBrokerOrder(BrokerOrder border, BrokerSymbol outSymbol, OrderPType ptype, char poType, char tif, int shUnit)
+    {
+        string signature = base.GetPreDigsgn();
+        if (!string.IsNullOrEmpty(signature))
+        {//已經算過
+            return signature;
+        }
+
+        // "New,symbol,acc,side,ptype,price,qty,poType,tif", the quantity in shUnit lots.
+        string val = string.Format("New,{0},{1},{2},{3},{4},{5},{6},{7}"
+            , border.BrokerSymbolKey, border.AccRec.AccKey, border.Side, ptype, border.OrigPrice, border.OrigQuantity / shUnit, poType, tif);
+
+        //呼叫元件裡的PKCS方法來进行簽章
+        ISecuComp_SignPKCSResult nRet = TallaLioSigner.SignPKCS7(UID_, UID_, val, 12);
+
+        signature = nRet.Signature;
+        return signature;
+    }
+
     //產生電子簽章
     public override string SignChgBrokerOrder(BrokerOrder border, BrokerSymbol outSymbol, int qtyDel, int shUnit)
     {
@@ -144,7 +164,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
     {
         // Request fields are separated by the \x01 character.
         string proccmd = "-----" + myid + accRec.AccKey
-            + "\x01" + taskName + "\x01bkno=" + accRec.BrokerNo + "\x01ivac=" + accRec.AccNo;
+            + "\x01" + taskName + "\u0001bkno=" + accRec.BrokerNo + "\x01ivac=" + accRec.AccNo;
         if (!String.IsNullOrEmpty(accRec.SubNo))
         {
             proccmd = proccmd + "\x01subac=" + accRec.SubNo;

@@ -224,7 +224,7 @@ namespace Sors
 			if (this.IsOrdersRecovering_)
 			{
 				// Reported again, so the order is not one that vanished since the last query.
-				this.TDayUnchangeWorkingOrders_.RemoveBrokerOrder(border);
+				this.TDayUnchangeWorkingOrders_.BrokerOrders.Remove(border);
 			}
 			border.TDayYYYYMMDD = tday;
 			border.OrderNo = ordKey;
