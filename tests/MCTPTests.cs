@@ -75,13 +75,17 @@ public class MCTPTests
             {
                 try
                 {
-                    // Every refusal shows a message box: close it as the user would.
-                    var closer = new System.Windows.Forms.Timer { Interval = 200 };
-                    closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
-                    closer.Start();
-                    ok[0] = new BaseImplMCTP().Login(0, "nobody", "pw", out mcname, out mcpw);
-                    ok[1] = new BaseImplMCTP().Login(0, "a123456789", "pw", out mcname, out mcpw);
-                    closer.Stop();
+                    // Every refusal shows a message box: close it as the user would, on its own thread. (Under Mono a
+                    // Windows Forms timer started before this thread has a message queue ticks on another test's UI thread.)
+                    using (new System.Threading.Timer(_ =>
+                    {
+                        try { foreach (Form f in Application.OpenForms.Cast<Form>().Where(w => w.Text == "示範Multicharts64").ToList()) f.BeginInvoke((Action)f.Close); }
+                        catch (Exception) { }
+                    }, null, 200, 200))
+                    {
+                        ok[0] = new BaseImplMCTP().Login(0, "nobody", "pw", out mcname, out mcpw);
+                        ok[1] = new BaseImplMCTP().Login(0, "a123456789", "pw", out mcname, out mcpw);
+                    }
                 }
                 catch (Exception ex) { error = ex; }
             });
@@ -106,7 +110,6 @@ public class MCTPTests
             ServicePointManager.ServerCertificateValidationCallback = null;
             BaseImplMCTP.DomainName = string.Empty;
             Registry.CurrentUser.DeleteSubKeyTree(product, false);
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\TS Support\TallaLio MultiCharts64", false);
         }
     }
 }

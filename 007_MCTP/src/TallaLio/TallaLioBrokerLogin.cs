@@ -15,7 +15,7 @@ namespace MCTP.TallaLio
     {
         private string ComponentName;
         private string[] certSubjects;
-        public string TallaLioDomainName_ = "multicharts.broker.example";
+        public string TallaLioDomainName_ = BaseImplMCTP.DomainName.Length > 0 ? BaseImplMCTP.DomainName : "multicharts.broker.example";
         private string componentInfos = string.Empty;
 
         public TallaLioBrokerLogin()
