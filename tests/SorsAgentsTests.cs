@@ -115,9 +115,7 @@ public class SorsAgentsTests : IDisposable
         Fill("demo", "demo123", "9A95|0012345|2330||S|3|1", "F029000|0098765|TXFL4||B|2|2", "F029000|0098765|TXFL4||S|5|2", "F029000|0098766|CL.202412|NYM|B|4|8");
         var conn = Connect("demo", "demo123", "SorQueryAgent#QueryAgent");
         var inv = QueryInventory(conn);
-        Assert.Contains("0012345 2330 -3", inv);
-        Assert.Contains("0098765 " + new BrokerSymbol("TXFL4").SymbolKey + " -3", inv);
-        Assert.Contains("0098766 CL.2412.NYM 4", inv);
+        Assert.Equal(new[] { "0012345 2330 -3", "0098765 " + new BrokerSymbol("TXFL4").SymbolKey + " -3", "0098766 CL.2412.NYM 4" }, inv);
         conn.Dispose();
     }
 
@@ -127,8 +125,7 @@ public class SorsAgentsTests : IDisposable
         Fill("trader2", "pass2", "F029000|0011111|TXFL4||B|1|2", "F029000|0011111|CL.202412|NYM|S|2|8");
         var conn = Connect("trader2", "pass2", "DigSgn#QueryAgent");
         var inv = QueryInventory(conn);
-        Assert.Contains("0011111 " + new BrokerSymbol("TXFL4").SymbolKey + " 1", inv);
-        Assert.Contains("0011111 CL.2412.NYM -2", inv);
+        Assert.Equal(new[] { "0011111 " + new BrokerSymbol("TXFL4").SymbolKey + " 1", "0011111 CL.2412.NYM -2" }, inv);
         conn.Dispose();
     }
 

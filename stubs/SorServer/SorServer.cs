@@ -37,7 +37,7 @@ namespace SorServer
         static readonly List<Acc> Accs_ = new List<Acc>();
         static readonly Dictionary<string, double> Prices_ = new Dictionary<string, double>();
         static readonly List<Order> Orders_ = new List<Order>();
-        /// <summary>Net position (buy +, sell -) by account key, then "symbol\texchange".</summary>
+        /// <summary>Net position (buy +, sell -) by account key, then "symbol\texchange\tmarket".</summary>
         static readonly Dictionary<string, Dictionary<string, int>> Pos_ = new Dictionary<string, Dictionary<string, int>>();
         static int OrdSeq_;
 
@@ -232,7 +232,7 @@ namespace SorServer
             ord.Leaves = 0;
             Dictionary<string, int> pos;
             if (!Pos_.TryGetValue(ord.AccKey, out pos)) Pos_[ord.AccKey] = pos = new Dictionary<string, int>();
-            string key = ord.Symbol + "\t" + ord.Exchg;
+            string key = ord.Symbol + "\t" + ord.Exchg + "\t" + ord.Mkt;
             int cur;
             pos.TryGetValue(key, out cur);
             pos[key] = cur + (ord.Side == "B" ? qty : -qty);
@@ -291,7 +291,9 @@ namespace SorServer
             {
                 Dictionary<string, int> pos;
                 if (!Pos_.TryGetValue(acc.Key, out pos)) pos = new Dictionary<string, int>();
-                var held = pos.Where(p => p.Value != 0).Select(p => new { Symb = p.Key.Split('\t')[0], Exg = p.Key.Split('\t')[1], Qty = p.Value }).ToList();
+                // A position query answers the positions of its market only (an account may hold several).
+                string mkt = task == "QINVS" ? "1" : task == "QINV" ? "2" : "8";
+                var held = pos.Where(p => p.Value != 0 && p.Key.Split('\t')[2] == mkt).Select(p => new { Symb = p.Key.Split('\t')[0], Exg = p.Key.Split('\t')[1], Qty = p.Value }).ToList();
                 switch (task)
                 {
                     case "QINVS":
