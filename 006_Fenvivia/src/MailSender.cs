@@ -41,7 +41,7 @@ namespace Fenvivia
         string problemCategory { get { return Enum.GetName(typeof(enunCategoy), iCategoy); } }
         public StringBuilder mailContent = new StringBuilder();
         public enuMailState mailState_ = enuMailState.None;
-        string zipPath = @"c:\temp\";
+        string zipPath = Path.Combine(Path.GetTempPath(), "temp") + Path.DirectorySeparatorChar; //c:\temp\ 只在 Windows 有
         private string MCzip;
         private string QMzip;
         private string Orderzip;
@@ -222,6 +222,7 @@ namespace Fenvivia
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 CredentialCache cache = new CredentialCache();
                 cache.Add(client.Host, client.Port, "login", SMTPUserInfo);
+                cache.Add(client.Host, client.Port, "smtp", SMTPUserInfo); //Mono 的 SmtpClient 以 "smtp" 取帳密
                 client.Credentials = cache;
                 string userState = mailID;
                 client.SendAsync(MailMsg, userState);
@@ -744,7 +745,7 @@ namespace Fenvivia
             // Get the unique identifier for this asynchronous operation.
             string token = (string)e.UserState;
 
-            if (e.Cancelled)
+            if (e.Cancelled || mailState_ == enuMailState.Cancel) //Mono 取消後回報的是完成
             {
                 mailState_ = enuMailState.Cancel;
             }
@@ -971,6 +972,7 @@ namespace Fenvivia
 
         internal void sendCancel()
         {
+            mailState_ = enuMailState.Cancel;
             client.SendAsyncCancel();
         }
     }
