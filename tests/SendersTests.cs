@@ -14,6 +14,8 @@ using Xunit;
 // into /etc/hosts (README). They bind ports 21/587/80, so the tests run as root as .ci/run does.
 public class SendersTests
 {
+    const string RegKey = @"Software\FenviviaTests\Senders";
+
     static Process Start(string args, string dir = null)
     {
         return Process.Start(new ProcessStartInfo("/usr/bin/python3", args) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir ?? Path.GetTempPath() });
@@ -96,6 +98,60 @@ public class SendersTests
             ftp.Kill();
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\FenviviaTests", false);
             Directory.Delete(tmp, true);
+        }
+    }
+
+    // The trading center as Program.Main makes it: its AppMsgSender takes the app server from the
+    // registry value AppServer, and an order report (as SendAppMsg fills it) is posted as JSON.
+    [Fact]
+    public void AppMessage_OrderJsonReachesTheAppServerNamedInTheRegistry()
+    {
+        var http = Start(Stub("http_receiver.py") + " --port 0");
+        try
+        {
+            string port = http.StandardOutput.ReadLine().Trim();
+            var cs = CommonSettings.Load(RegKey, Path.GetTempPath());
+            cs.IsSendAppMsg = true;
+            cs.Save(RegKey);
+            Microsoft.Win32.Registry.CurrentUser.CreateSubKey(RegKey).SetValue("AppServer", "127.0.0.1:" + port + ",0");
+            var tc = new BrokerConnectionsTradingCenter(RegKey, Path.GetTempPath(), "Fenvivia", System.Drawing.SystemIcons.Application, "Fenvivia", false);
+            Assert.True(tc.IsSendAppMsg);
+            tc.appMsgSender.SendOrdMsg(new AppOrdData { UserID = "demo", accNo = "F001-1234567", orderID = 7, orderNo = "A0001-", Market = "F", symbol = "TXF", bs = "B", orderPType = "Limit", limitPrice = "17000", stopPrice = "0", orderQty = 2, ordstatus = "Submitted", eType = "ROD", orderDate = 20261213 });
+            var read = http.StandardOutput.ReadLineAsync();
+            Assert.True(read.Wait(20000));
+            string line = read.Result;
+            Assert.StartsWith("POST 127.0.0.1:" + port + " /api/syncorderdata {", line);
+            foreach (string field in new[] { "\"UserID\": \"demo\"", "\"accNo\": \"F001-1234567\"", "\"orderID\": 7", "\"symbol\": \"TXF\"", "\"bs\": \"B\"", "\"limitPrice\": \"17000\"", "\"orderQty\": 2", "\"ordstatus\": \"Submitted\"", "\"orderDate\": 20261213" })
+                Assert.Contains(field, line);
+        }
+        finally
+        {
+            http.Kill();
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\FenviviaTests", false);
+        }
+    }
+
+    // A notice to the strategy's MSN account (as SendNotifyRpt sends on 委託成功) goes to the MSN
+    // gateway msn-gateway.example, encoded as NotifySender does; the stand-in decodes it.
+    [Fact]
+    public void Notify_SubmittedNoticeReachesTheMsnGateway()
+    {
+        var http = Start(Stub("http_receiver.py") + " --port 80");
+        try
+        {
+            http.StandardOutput.ReadLine();
+            var tc = new BrokerConnectionsTradingCenter(RegKey, Path.GetTempPath(), "Fenvivia", System.Drawing.SystemIcons.Application, "Fenvivia", false);
+            tc.SendNotifyMSN(new TraderStrategy { MSNID = "trader@msn.example" }, "[1:7][策略A]委託成功2(成交0/失敗0):券商量2");
+            var read = http.StandardOutput.ReadLineAsync();
+            Assert.True(read.Wait(20000));
+            string line = read.Result;
+            Assert.StartsWith("GET msn-gateway.example /msn/msn_send.php {\"from\": \"fenvivia\", \"tdb5\": \"", line);
+            Assert.Contains("||trader@msn.example||\\r\\n[1:7][策略A]委託成功2(成交0/失敗0):券商量2\\r\\n", line);
+        }
+        finally
+        {
+            http.Kill();
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\FenviviaTests", false);
         }
     }
 }
