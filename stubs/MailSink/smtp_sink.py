@@ -3,7 +3,7 @@
 STARTTLS, AUTH LOGIN). Built on Debian's python3-aiosmtpd: STARTTLS with a self-signed certificate
 for smtp.gmail.com made by openssl at start, AUTH accepting only the code's placeholder account
 (logs@support-mail.example / <SMTP_PASSWORD>). Keeps every message in --dir as <n>.eml and prints
-"<port> <certificate SHA-1>" first, then one line per message: sender, recipients, subject.
+"<port> <certificate SHA-1> <certificate file>" first, then one line per message: sender, recipients, subject.
 --delay holds each RCPT reply that many seconds (a slow server, to try 取消 while sending).
 Reach it as smtp.gmail.com by an /etc/hosts line "127.0.0.1 smtp.gmail.com" (README).
 """
@@ -57,6 +57,6 @@ ctl = Controller(Handler(), hostname="127.0.0.1", port=args.port, tls_context=ct
                  authenticator=authenticator, auth_require_tls=True)
 ctl.start()
 with open(crt) as f:
-    print(args.port, hashlib.sha1(ssl.PEM_cert_to_DER_cert(f.read())).hexdigest().upper(), flush=True)
+    print(args.port, hashlib.sha1(ssl.PEM_cert_to_DER_cert(f.read())).hexdigest().upper(), crt, flush=True)
 while True:
     time.sleep(3600)
