@@ -153,7 +153,7 @@ namespace Fenvivia
                     Directory.CreateDirectory(LogPath_);
 
                     // Append mode, so reopening on the same day continues the existing file.
-                    LogFile_ = new FileStream(log_file, FileMode.Append, FileAccess.Write);
+                    LogFile_ = new FileStream(log_file, FileMode.Append, FileAccess.Write, FileShare.Read); //.NET 的預設; Mono 寫檔預設不共用, Log上傳就讀不到
 
                     lbLog.Items.Insert(0, string.Format("{0:yyyy/MM/dd HH:mm:ss} Log file Opened: {1}",
                         LastLogTime_, LogFile_.Name));

@@ -1,7 +1,7 @@
 #!/usr/bin/python3
 """Stand-in for the mail server MailSender (006) sends problem reports through (smtp.gmail.com:587,
 STARTTLS, AUTH LOGIN). Built on Debian's python3-aiosmtpd: STARTTLS with a self-signed certificate
-for smtp.gmail.com made by openssl at start, AUTH accepting only the code's placeholder account
+for smtp.gmail.com made by openssl at first start, AUTH accepting only the code's placeholder account
 (logs@support-mail.example / <SMTP_PASSWORD>). Keeps every message in --dir as <n>.eml and prints
 "<port> <certificate SHA-1> <certificate file>" first, then one line per message: sender, recipients, subject.
 --delay holds each RCPT reply that many seconds (a slow server, to try 取消 while sending).
@@ -18,9 +18,11 @@ ap.add_argument("--delay", type=float, default=0)
 args = ap.parse_args()
 os.makedirs(args.dir, exist_ok=True)
 
-tmp = tempfile.mkdtemp(prefix="smtp_")
+# One certificate kept across starts, so Mono's store needs it added only once (README).
+tmp = os.path.join(tempfile.gettempdir(), "smtp_sink_cert")
+os.makedirs(tmp, exist_ok=True)
 crt, key = os.path.join(tmp, "smtp.crt"), os.path.join(tmp, "smtp.key")
-subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "2", "-subj", "/CN=smtp.gmail.com",
+os.path.exists(crt) or subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "2", "-subj", "/CN=smtp.gmail.com",
                 "-addext", "subjectAltName=DNS:smtp.gmail.com", "-keyout", key, "-out", crt], check=True, capture_output=True)
 ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
 ctx.load_cert_chain(crt, key)
