@@ -65,7 +65,7 @@ public class SendersTests
                 };
                 timer.Start();
                 dlg.Excute("sales@broker-a.example;not-a-mail");
-                for (int i = 0; i < 300 && !(Directory.GetFiles(ftpDir).Length > 0 && Directory.Exists(mailDir) && Directory.GetFiles(mailDir).Length > 0); i++)
+                for (int i = 0; i < 300 && !(Directory.GetFiles(ftpDir).Length > 0 && !Application.OpenForms.OfType<FtpUploadLogDlg>().Any() && Directory.Exists(mailDir) && Directory.GetFiles(mailDir).Length > 0); i++)
                 {
                     Application.DoEvents();
                     Thread.Sleep(100);
