@@ -287,7 +287,7 @@ namespace Fenvivia
                 return this.OrderStatus_ = APOrderStatus.Rejected;
             }
 
-            return this.OrderStatus_ = APOrderStatus.Sending;
+            return this.OrderStatus_ = APOrderStatus.BrokerOrdersReady;
         }
         public bool SetReject(string msgReject)
         {

@@ -277,7 +277,7 @@ namespace Fenvivia
 
 		public virtual void CheckBrokerOrderSymbol(SymbolOrderKey osymb, TraderStrategyMods Strategies, InventoryDeliveryMonthMods deliveryMods, int forceRollOverHHMM)
 		{
-            CheckBrokerOrderSymbol(osymb, Strategies, deliveryMods, forceRollOverHHMM);
+            // Only a trader on one broker symbol (APTraderSingleSymbolBase) has one to replace.
 		}
 
 		public TraderStrategy Strategy

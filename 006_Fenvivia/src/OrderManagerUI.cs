@@ -70,7 +70,9 @@ namespace Fenvivia
 			this.TradingCenter_ = tradingCenter;
 			this.Row_ = new InventoryRow(this);
 			this.Row_.CreateCells(dgv);
-			this.Row_.Cells[InventoryForm.idxcolRollOverSt] = new DataGridViewTextBoxCell();
+			// Removed and inserted, not set through Cells[i], which under Mono leaves the row unaddable.
+			this.Row_.Cells.RemoveAt(InventoryForm.idxcolRollOverSt);
+			this.Row_.Cells.Insert(InventoryForm.idxcolRollOverSt, new DataGridViewTextBoxCell());
 			this.ChangeKey(accRec, symbol, invKind);
 
 			dgv.Rows.Add(this.Row_);

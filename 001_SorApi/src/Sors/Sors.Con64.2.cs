@@ -189,6 +189,7 @@ namespace Sors
 			uint reqid;
 			if (fields.Length < 3 || !uint.TryParse(fields[0], out reqid))
 				return;
+			lock (this.SendingOrders_) { } // a new order being sent is tracked first (SendNewBrokerOrder)
 			this.OnRequestAck(reqid, fields[1] == "0", fields[2]);
 		}
 

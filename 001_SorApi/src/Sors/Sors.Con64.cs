@@ -264,7 +264,7 @@ namespace Sors
 				sendResult = order.SetUnknowBrokerOrder("Sors");
 				result = false;
 			}
-			else
+			else lock (this.SendingOrders_) // the ack, on the client's thread, waits until the request is tracked
 			{
 				sendResult = bOrder.SendNewOrder(this.SorClient_);
 				if (string.IsNullOrEmpty(sendResult))
