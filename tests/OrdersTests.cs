@@ -116,7 +116,12 @@ public class Calls : IAPTraderHandler
     public void OnOrderTDayChanged(APTrader t, bool c, APOrder o, BrokerOrder b, int qty) { }
 }
 
-public class OrdersTests : IClassFixture<OrderCenter>
+// Mono's Windows Forms is not safe with a second thread's message loop running beside other tests' forms.
+[CollectionDefinition("Orders", DisableParallelization = true)]
+public class OrdersCollection : ICollectionFixture<OrderCenter> { }
+
+[Collection("Orders")]
+public class OrdersTests
 {
     readonly OrderCenter c_;
     public OrdersTests(OrderCenter c) { c_ = c; }
