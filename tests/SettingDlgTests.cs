@@ -20,17 +20,6 @@ public class SettingDlgTests
         Assert.Equal("93000=0,134500=2", jobs.PersistentString);
     }
 
-    class TradingCenter : BaseTradingCenter
-    {
-        public TradingCenter(string regKey) : base(regKey, Path.GetTempPath(), "test", SystemIcons.Application, "test", false) { }
-        protected override void ShowConnParamsFormClick(object sender, EventArgs e) { }
-        protected override bool IsNeedReconn { get { return false; } }
-        protected override bool chkSendingOrders() { return false; }
-        protected override void ConnectToBroker(bool reloadParams) { }
-        protected override bool DisconnectToBroker() { return true; }
-        public override void QueryInventory() { }
-    }
-
     [Fact]
     public void AlarmSettingDlg_RejectsTheOrderPastTheCountLimit()
     {
@@ -39,7 +28,7 @@ public class SettingDlgTests
         // Enabled, at most 1 order, 100 lots in total, 100 rejects, 100 lots an order.
         using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(regKey + @"\Alarm\Limit"))
             rk.SetValue("S1", "Y,1,100,100,100,N,N");
-        TradingCenter tc = new TradingCenter(regKey);
+        var tc = new BrokerConnectionsTradingCenter(regKey, Path.GetTempPath(), "test", SystemIcons.Application, "test", false);
         try
         {
             TraderStrategy strategy = new TraderStrategy { StrategyName = "S1" };
