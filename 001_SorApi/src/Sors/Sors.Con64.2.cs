@@ -37,13 +37,38 @@ namespace Sors
 				this.QryAgent_ = Tools.CreateAssemblyObject(agentName) as SorApiQryAgent;
 			}
 			this.ClientEvents_ = new TSorClientEvents();
+			// The client calls back on its reader thread; each callback runs on the thread that
+			// created the connection (the UI thread), the reader waiting so the pointers stay valid.
+			this.Invoker_ = new System.Windows.Forms.Control();
+			this.Invoker_.CreateControl();
 			unsafe
 			{
-				this.ClientEvents_.OnSorConnect = this.OnClientConnect;
-				this.ClientEvents_.OnSorApReady = this.OnClientApReady;
-				this.ClientEvents_.OnSorRequestAck = this.OnClientRequestAck;
-				this.ClientEvents_.OnSorReport = this.OnClientReport;
-				this.ClientEvents_.OnSorTaskResult = this.OnClientTaskResult;
+				this.ClientEvents_.OnSorConnect = (s, u, m) => this.InvokeToOwner(() => this.OnClientConnect(s, u, m));
+				this.ClientEvents_.OnSorApReady = (s, u) => this.InvokeToOwner(() => this.OnClientApReady(s, u));
+				this.ClientEvents_.OnSorRequestAck = (s, u, c, r) => this.InvokeToOwner(() => this.OnClientRequestAck(s, u, c, r));
+				this.ClientEvents_.OnSorReport = (s, u, r) => this.InvokeToOwner(() => this.OnClientReport(s, u, r));
+				this.ClientEvents_.OnSorTaskResult = (s, u, r) => this.InvokeToOwner(() => this.OnClientTaskResult(s, u, r));
+			}
+		}
+
+		private System.Windows.Forms.Control Invoker_;
+
+		private void InvokeToOwner(System.Windows.Forms.MethodInvoker fn)
+		{
+			if (!this.Invoker_.InvokeRequired)
+			{
+				fn();
+				return;
+			}
+			try
+			{
+				this.Invoker_.Invoke(fn);
+			}
+			catch (ObjectDisposedException)
+			{
+			}
+			catch (InvalidOperationException)
+			{
 			}
 		}
 
@@ -144,8 +169,9 @@ namespace Sors
 			string msg = new string(errmsg);
 			if (msg.Length == 0)
 			{
+				// Logged in; the state moves on with the accounts (OnClientApReady), since
+				// ConnectionReady carries the AccReady bits the trading center and tester read.
 				this.WriteLogMsg(MessageLevel.ConnectReady, "登入成功: " + base.ConnectionParam.UserID);
-				this.SetConnectionReady();
 			}
 			else
 			{
@@ -213,6 +239,12 @@ namespace Sors
 				return;
 			int tday;
 			int.TryParse(RptField(rpt, "TDay"), out tday);
+			if (this.IsOrdersRecovering_)
+			{
+				// The server still has this order, so the query's end keeps the account's orders
+				// of that day that it reported.
+				this.AccTDayOrderKeys_.AddOrderKey(accRec, tday, ordKey);
+			}
 			BOrder border = accRec.TryGetBrokerOrder(tday, ordKey) as BOrder;
 			if (border == null)
 				border = this.FindWorkingOrder(accRec, ordKey);

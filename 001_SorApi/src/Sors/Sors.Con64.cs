@@ -320,6 +320,7 @@ namespace Sors
 				try
 				{
 					this.ReleaseClient();
+					this.Invoker_.Dispose();
 				}
 				finally
 				{
