@@ -24,7 +24,8 @@ public class SorsAgentsTests : IDisposable
     class TradingCenter : BaseTradingCenter
     {
         public readonly List<string> Inventory = new List<string>();
-        public TradingCenter() : base(@"Software\FenviviaTests\Sors", Path.GetTempPath(), "test", SystemIcons.Application, "test", false) { }
+        // With an order manager, as the program's center has, so the accounts made here get their orders.
+        public TradingCenter() : base(@"Software\FenviviaTests\Sors", Path.GetTempPath(), "test", SystemIcons.Application, "test", false) { SetOrderManager(new OrderManager(this, Path.Combine(Path.GetTempPath(), "SorsAgentsOrders"))); }
         protected override void ShowConnParamsFormClick(object sender, EventArgs e) { }
         protected override bool IsNeedReconn { get { return false; } }
         protected override bool chkSendingOrders() { return false; }
