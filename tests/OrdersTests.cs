@@ -22,6 +22,9 @@ public class OrderCenter : IDisposable
     Process server_;
     Control invoker_;
     Thread ui_;
+    // A new log folder each run: the order server numbers its orders from 1 again, and orders kept by an
+    // earlier run (Log\Orders) would take the new orders' reports by their keys.
+    readonly string log_ = Path.Combine(Path.GetTempPath(), "OrdersTests_" + Guid.NewGuid().ToString("N"));
 
     public OrderCenter()
     {
@@ -46,7 +49,7 @@ public class OrderCenter : IDisposable
         var ui = ui_ = new Thread(() =>
         {
             EMethodCreater_EAuto.Register(); EMethodCreater_ClearInv.Register(); EMethodCreater_DayTrade.Register();
-            Tc = new BrokerConnectionsTradingCenter(RegKey, Path.Combine(bin, "Log"), "OrdersTests", SystemIcons.Application, "Fenvivia", false);
+            Tc = new BrokerConnectionsTradingCenter(RegKey, log_, "OrdersTests", SystemIcons.Application, "Fenvivia", false);
             Almedor.PELRATOR.BrokerLoader.Load(Tc, "SorBroker.dll");
             Tc.Initialize();
             invoker_ = new Control(); invoker_.CreateControl();
@@ -93,6 +96,7 @@ public class OrderCenter : IDisposable
         ui_.Join(10000);
         try { server_.Kill(); } catch (Exception) { }
         Registry.CurrentUser.DeleteSubKeyTree(RegKey, false);
+        try { Directory.Delete(log_, true); } catch (Exception) { }
     }
 }
 
