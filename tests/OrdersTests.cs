@@ -31,6 +31,9 @@ public class OrderCenter : IDisposable
         string bin = AppDomain.CurrentDomain.BaseDirectory;
         var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
         server_ = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(bin, "SorServer.exe"), port, Path.Combine(bin, "accounts.txt"))) { UseShellExecute = false, RedirectStandardOutput = true });
+        // Connect only once the server listens, and keep reading its log so that it never blocks on a full pipe.
+        Assert.StartsWith("SorServer: listening", server_.StandardOutput.ReadLine());
+        server_.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
         EMethodCreater_OrigEType.Register();
         Almedor.PELRATOR.TW.MarketLoader.Initialize(null, Almedor.PELRATOR.TW.MarketSupport.TwStk | Almedor.PELRATOR.TW.MarketSupport.TwFut);
         SymbolMarket stk = SymbolMarketManager.GetSymbolMarketByDesp("TwStk"), fut = SymbolMarketManager.GetSymbolMarketByDesp("TwFut");
