@@ -101,6 +101,7 @@ public class MCTPTests
             Assert.Contains("示範登入驗證失敗:授權伺服器拒絕登入", log);
             Assert.Empty(BrokerConnectionParams.Load(@"Software\TS Support\TallaLio MultiCharts64\TraderServer\TallaLio64"));
             drm.Kill();
+            drm.WaitForExit();
             // Only the well-formed user reached the licence server.
             Assert.Equal("DRMCheck a123456789 refused", drm.StandardOutput.ReadToEnd().Trim());
         }

@@ -88,6 +88,7 @@ public class SendersTests
                     Assert.Contains("Log/Fenvivia_20261213.log", logs.EntryFileNames);
             }
             smtp.Kill();
+            smtp.WaitForExit(); // else the finally block kills it again before Mono sees it gone
             string line = smtp.StandardOutput.ReadToEnd().Split('\n').Single(l => l.StartsWith("MAIL"));
             Assert.Contains("RCPT support@broker-a.example,agent@broker-a.example,sales@broker-a.example,service@support-mail.example SUBJECT 甲商期貨-其他問題-王小明-", line);
         }
