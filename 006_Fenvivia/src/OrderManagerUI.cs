@@ -220,6 +220,14 @@ namespace Fenvivia
 			return RollOverSt.Normal;
 		}
 
+		/// <summary>Puts a new cell in the row's place idx. Mono's cell indexer inserts it, leaving the old cell after it: that one is removed.</summary>
+		private DataGridViewCell SetCell(int idx, DataGridViewCell cell)
+		{
+			this.Row_.Cells[idx] = cell;
+			if (this.Row_.Cells.Count > this.Row_.DataGridView.ColumnCount)
+				this.Row_.Cells.RemoveAt(idx + 1);
+			return cell;
+		}
 		RollOverSt RollOverSt_;
 		int NewDeliveryYYYYMM_;
 		InventoryRollOverMethod RollOverMethod_;
@@ -230,7 +238,7 @@ namespace Fenvivia
 			if (this.Row_.Cells[InventoryForm.idxcolRollOverSt] is DataGridViewButtonCell)
 			{
 				this.RollOverSt_ = RollOverSt.Idle;
-				this.Row_.Cells[InventoryForm.idxcolRollOverSt] = new DataGridViewTextBoxCell();
+				this.SetCell(InventoryForm.idxcolRollOverSt, new DataGridViewTextBoxCell());
 			}
 		}
 		/// <summary>
@@ -257,13 +265,13 @@ namespace Fenvivia
 								return;
 							// Swapping a cell type drops its value, so the previous cell's value
 							// is copied back below.
-							this.Row_.Cells[InventoryForm.idxcolRollOverSt] = new DataGridViewButtonCell();
+							this.SetCell(InventoryForm.idxcolRollOverSt, new DataGridViewButtonCell());
 						}
 						else
 						{
 							if (!(c is DataGridViewButtonCell))
 								return;
-							this.Row_.Cells[InventoryForm.idxcolRollOverSt] = new DataGridViewTextBoxCell();
+							this.SetCell(InventoryForm.idxcolRollOverSt, new DataGridViewTextBoxCell());
 						}
 						this.Row_.Cells[InventoryForm.idxcolRollOverSt].Value = c.Value;
 						return;
@@ -334,14 +342,14 @@ namespace Fenvivia
 			if (newRollOverSt >= RollOverSt.RollOverDay)
 			{
 				if (!(cellAction is DataGridViewButtonCell))
-					cellAction = this.Row_.Cells[InventoryForm.idxcolAction] = new DataGridViewButtonCell();
+					cellAction = this.SetCell(InventoryForm.idxcolAction, new DataGridViewButtonCell());
 				if (this.RollOverMethod_ != InventoryRollOverMethod.Close)
 					cellAction.Value = "立即轉倉至: " + (newDeliveryYYYYMM % 10000).ToString("D4");
 				else
 					cellAction.Value = "立即平倉 ";
 			}
 			else if(cellAction is DataGridViewButtonCell)
-				this.Row_.Cells[InventoryForm.idxcolAction] = new DataGridViewTextBoxCell();
+				this.SetCell(InventoryForm.idxcolAction, new DataGridViewTextBoxCell());
 		}
 
 		/// <summary>
@@ -360,7 +368,7 @@ namespace Fenvivia
 			// Detach any earlier order first so that its late callbacks cannot alter this row.
 			this.UnlinkRollOverOrder();
 			this.RollOverSt_ = RollOverSt.Processing;
-			this.Row_.Cells[InventoryForm.idxcolAction] = new DataGridViewTextBoxCell();
+			this.SetCell(InventoryForm.idxcolAction, new DataGridViewTextBoxCell());
 			this.Row_.Cells[InventoryForm.idxcolRollOverSt].Value = this.RollOverSt_.GetDescription();
 			string errmsg = string.Empty;
 			int qty = this.LeftQuantity;
