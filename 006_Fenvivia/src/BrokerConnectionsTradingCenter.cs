@@ -26,8 +26,7 @@ namespace Fenvivia
         public BrokerConnectionsTradingCenter(string commonRegKey, string defaultLogPath, string logPreFileName, Icon icon, string caption, bool checkWebVer)
             : base(commonRegKey, defaultLogPath, logPreFileName, icon, caption, checkWebVer)
         {
-            this.Params_ = BrokerConnectionParams.Load(commonRegKey);
-            this.DefAccount_ = this.Params_.DefAccount;
+            this.LoadParams();
             this.BrokerConnectionsDlg_ = new BrokerConnectionsDlg(this);
             this.BrokerConnectionsDlg_.Icon = icon;
             this.BrokerConnectionsDlg_.UnSetProfessional();
@@ -48,13 +47,16 @@ namespace Fenvivia
             get { return BrokerConnectionCreaters_; }
         }
 
+        private void LoadParams()
+        {
+            this.Params_ = BrokerConnectionParams.Load(this.CommonRegKey);
+            this.DefAccount_ = this.Params_.DefAccount;
+        }
+
         protected override void ShowConnParamsFormClick(object sender, EventArgs e)
         {
             if (this.BrokerConnectionsDlg_.Execute(this.BrokerConnectionCreaters_, this.CommonRegKey))
-            {
-                this.Params_ = BrokerConnectionParams.Load(this.CommonRegKey);
-                this.DefAccount_ = this.Params_.DefAccount;
-            }
+                this.LoadParams();
         }
 
         protected override bool IsNeedReconn
@@ -74,10 +76,7 @@ namespace Fenvivia
         protected override void ConnectToBroker(bool reloadParams)
         {
             if (reloadParams || this.Params_ == null)
-            {
-                this.Params_ = BrokerConnectionParams.Load(this.CommonRegKey);
-                this.DefAccount_ = this.Params_.DefAccount;
-            }
+                this.LoadParams();
             this.CloseConnections();
             this.Connections_ = this.BrokerConnectionCreaters_.CreateConnections(this.Params_, this);
             if (this.Connections_.Count == 0)

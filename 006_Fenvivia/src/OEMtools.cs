@@ -183,7 +183,7 @@ namespace Fenvivia
         /// The key is the 16-byte MD5 of the UTF-8 password, which gives AES-128 with the same
         /// bytes as IV. A wrong key usually throws CryptographicException on padding.
         /// </summary>
-        private Byte[] decrypt(Byte[] byte_ciphertext, string _pwd)
+        internal static Byte[] decrypt(Byte[] byte_ciphertext, string _pwd)
         {
             //To decode file from ciphertext, use:
             Byte[] pwdBytes = System.Text.Encoding.UTF8.GetBytes(_pwd);

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Security.Cryptography;
 
 namespace ElsaVia
 {
@@ -36,15 +35,11 @@ namespace ElsaVia
         }
 
         /// <summary>
-        /// Rijndael (AES-128, CBC, PKCS7) with the MD5 of the UTF-8 key as both key and IV, as
-        /// OEMtools decrypts too.
+        /// Rijndael with the MD5 of the UTF-8 key as both key and IV: OEMtools' decrypt.
         /// </summary>
         public static byte[] decrypt(byte[] ciphertext, string key)
         {
-            byte[] md5Key = new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(key));
-            RijndaelManaged rm = new RijndaelManaged();
-            ICryptoTransform decryptor = rm.CreateDecryptor(md5Key, md5Key);
-            return decryptor.TransformFinalBlock(ciphertext, 0, ciphertext.Length);
+            return Fenvivia.OEMtools.decrypt(ciphertext, key);
         }
     }
 }
