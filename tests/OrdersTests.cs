@@ -36,6 +36,7 @@ public class OrderCenter : IDisposable
         server_.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
         EMethodCreater_OrigEType.Register();
         Almedor.PELRATOR.TW.MarketLoader.Initialize(null, Almedor.PELRATOR.TW.MarketSupport.TwStk | Almedor.PELRATOR.TW.MarketSupport.TwFut);
+        Almedor.PELRATOR.CN.MarketLoader.Initialize(null, Almedor.PELRATOR.CN.MarketSupport.CnFut);
         SymbolMarket stk = SymbolMarketManager.GetSymbolMarketByDesp("TwStk"), fut = SymbolMarketManager.GetSymbolMarketByDesp("TwFut");
         var ps = new BrokerConnectionParams();
         ps.Add(new BrokerConnectionParam(true, "Sors", "demo", "demo123", "127.0.0.1:" + port, "SorQueryAgent#QueryAgent", "", ""));
@@ -45,6 +46,7 @@ public class OrderCenter : IDisposable
         EMethodCreater em = EMethodCreater.GetEMethodCreater("使用EType");
         st.SymbolsMap.Add("TSMC", new SymbolOrderKey("2330", stk, em));
         st.SymbolsMap.Add("TXF", new SymbolOrderKey("TXFL4", fut, em));
+        st.SymbolsMap.Add("RBT", new SymbolOrderKey("rb2705", SymbolMarketManager.GetSymbolMarketByDesp("CnFut"), EMethodCreater.GetEMethodCreater("投機平今優先")));
         mods.Add(st);
         Assert.True(string.IsNullOrEmpty(mods.Save(RegKey)));
 
@@ -194,6 +196,27 @@ public class OrdersTests
         string msg = null;
         Assert.Null(c_.On(() => { APOrder a; t.PlaceOrder(ref so, out a, out msg); return a; }));
         Assert.EndsWith("此交易不可指定交易帳號!", msg);
+    }
+
+    [Fact]
+    public void ChinaFuturesOrder_WithAPriorityExitMethod_IsBuiltThroughIt_AndFilled()
+    {
+        Calls calls;
+        APTrader t = c_.Trader(7, "RBT", "CN001-0055501-", out calls);
+        string msg;
+        APOrder o = c_.Place(t, OrderSide.Buy, OrderPType.Limit, 3600, out msg);
+        Assert.True(o != null, msg);
+        Assert.Equal("Filled #" + o.APOrderID + " 1@3600 FullFilled", calls.Next("Filled"));
+        // 投機平今優先 (004's EMethodCreater_Priority) sends what no position closes as an exit order.
+        Assert.Equal(OrderEType.Exit, c_.On(() => o.BrokerOrders[0].OrigEType));
+    }
+
+    [Fact]
+    public void Trader_OnAStrategyByItsSavedName_IsCreated()
+    {
+        // Mono's registry gives the strategy saved as "Host" back as "host".
+        string msg = null;
+        Assert.NotNull(c_.On(() => c_.Tc.CreateTrader(8, new TraderAdditionalParams { StrategyName = "Host", BranchID = "9A95", AcNo = "0012345", SubAcNo = "" }, "TSMC", out msg)));
     }
 
     [Fact]

@@ -6,7 +6,7 @@ namespace Fenvivia
     [ComVisible(false)]
     public class TraderStrategyMods
     {
-        private SortedList<string, TraderStrategy> Strategies_ = new SortedList<string, TraderStrategy>();
+        private SortedList<string, TraderStrategy> Strategies_ = new SortedList<string, TraderStrategy>(System.StringComparer.OrdinalIgnoreCase);
         private StrikePriceMods StrikePriceMods_ = new StrikePriceMods();
         private AccGroupMods AccGroupMods_ = new AccGroupMods();
         private SymbolGroupMods SymbolGroupMods_ = new SymbolGroupMods();

@@ -7,12 +7,17 @@
 //            sym=SYMBOL/MARKET (the order's symbol, for a trader on an empty symbol)
 //   steps:   buy:QTY:L600 | sell:QTY:M600 (market, reference 600) | buy:QTY:S600 (stop)  (order N = Nth placed)
 //            chg:N:PRICE   cxl:N   rel:N (RemoveDisabledOrder)   wait:SECS
+//   007 (the host's part): login=USER:PASSWORD [drm="HOST:PORT SHA1"] logs in first and ends if refused;
+//            a symbol "CATEGORY|EXCHANGE|NAME|YYYY/MM/DD|BIGPOINTVALUE|ROOT" is the host's symbol info (MCTPTools).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using ATPluginInterface;
 using Fenvivia;
+using MCTP;
 
 namespace HostExample
 {
@@ -21,7 +26,7 @@ namespace HostExample
         static void Print(string what, APOrder o, BrokerOrder b, string more)
         {
             Console.WriteLine("{0} #{1} {2} {3}{4}", what, o == null ? 0 : o.APOrderID, o == null ? "" : o.OrderStatus.ToString(),
-                b == null ? "" : string.Format("[{0} {1} {2} ${3}x{4} {5}] ", b.AccRec, b.Symbol, b.Side, b.OrigPrice, b.OrigQuantity, b.OrderStatus), more);
+                b == null ? "" : string.Format("[{0} {1} {2} ${3}x{4} {5} {6}] ", b.AccRec, b.Symbol, b.Side, b.OrigPrice, b.OrigQuantity, b.OrderStatus, b.OrigEType), more);
         }
         public void OnAPTraderDispose(APTrader trader) { Console.WriteLine("OnAPTraderDispose {0}", trader.APTraderID); }
         public void OnOrderReject(APTrader t, bool changed, APOrder o, BrokerOrder b) { Print("OnOrderReject", o, b, o.LastMessage); }
@@ -37,7 +42,8 @@ namespace HostExample
         static List<APOrder> orders = new List<APOrder>();
         static Queue<string> steps = new Queue<string>();
         static Dictionary<string, string> opts = new Dictionary<string, string>();
-        static DateTime nextStep = DateTime.Now.AddSeconds(20);
+        static DateTime connectBy = DateTime.Now.AddSeconds(20), nextStep;
+        static bool disconnecting;
 
         static AccRec Acc(string key, TraderAdditionalParams p)
         {
@@ -52,6 +58,17 @@ namespace HostExample
             foreach (string a in args)
                 if (a.Contains("=")) opts[a.Substring(0, a.IndexOf('='))] = a.Substring(a.IndexOf('=') + 1);
                 else if (a != args[0]) steps.Enqueue(a);
+
+            string v;
+            if (opts.TryGetValue("login", out v) && !Login(v)) return;
+            // A trader's symbol given as the host's symbol info (MCTPTools.MakeMCSymbolID's form) is made into the
+            // trader's symbol as the host's plug-in would: a stock by its name, others by the exchange's code.
+            if (args[0].Contains("|"))
+            {
+                MTPA_MCSymbolInfo2 info = MCTPTools.StringConvert2MCSymbol(args[0]);
+                args[0] = MCTPTools.IsStockCategory(info.SymbolCategory) ? info.SymbolName : MCTPTools.ParseWashSymbol(info.SymbolName, info.SymbolExchange);
+                Console.WriteLine("Host symbol {0} {1} {2:yyyy/MM/dd} -> {3}", info.SymbolExchange, info.SymbolName, info.SymbolExpiry, args[0]);
+            }
 
             // As Program.Main: the exit-method creaters, the trading center, the plug-in, Initialize.
             EMethodCreater_EAuto.Register();
@@ -70,6 +87,33 @@ namespace HostExample
             tc.Uninitialize();
         }
 
+        // The host's broker login (007): drm="HOST:PORT SHA1" as the DRM stand-in prints it points the login at it.
+        static bool Login(string userPassword)
+        {
+            string v, mcname, mcpw;
+            if (opts.TryGetValue("drm", out v))
+            {
+                BaseImplMCTP.DomainName = v.Split(' ')[0];
+                System.Net.ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, err) => cert.GetCertHashString() == v.Split(' ')[1];
+            }
+            // Each refusal shows a message box: print its text (Mono's box keeps it in msgbox_text) and close it as the user's OK would.
+            Timer ok = new Timer { Interval = 500 };
+            ok.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(w => w.Text == BrokerLogin.caption).ToList())
+                {
+                    Console.WriteLine("{0}: {1}", f.Text, f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f));
+                    f.Close();
+                }
+            };
+            ok.Start();
+            string[] a = userPassword.Split(':');
+            bool done = new BaseImplMCTP().Login(0, a[0], a[1], out mcname, out mcpw);
+            ok.Stop();
+            Console.WriteLine("Login({0}): {1} {2}", a[0], done, mcname);
+            return done;
+        }
+
         static void Step(string apSymbolID)
         {
             string msg, v;
@@ -84,13 +128,21 @@ namespace HostExample
                 trader.TraderHandler = new Host();
                 return;
             }
-            if (tc.ConnectionState != BrokerConnectionState.ConnectionReady && DateTime.Now < nextStep) return;
-            if (DateTime.Now < nextStep && nextStep < DateTime.Now.AddSeconds(19)) return;
+            if (disconnecting)
+            {
+                if (tc.ConnectionState == BrokerConnectionState.Idle || DateTime.Now > connectBy) Application.Exit();
+                return;
+            }
+            if (tc.ConnectionState != BrokerConnectionState.ConnectionReady && DateTime.Now < connectBy) return;
+            if (DateTime.Now < nextStep) return;
             nextStep = DateTime.Now.AddSeconds(1);
             if (steps.Count == 0)
             {
+                // As the tests: disconnect first, so that no callback of the client waits on this thread after it.
                 trader.Dispose();
-                Application.Exit();
+                tc.Disconnect();
+                disconnecting = true;
+                connectBy = DateTime.Now.AddSeconds(10);
                 return;
             }
             string[] s = steps.Dequeue().Split(':');

@@ -17,6 +17,7 @@ namespace Sors
 		{
 			this.AddOrderCreater(new OrderCreaterTwf());
 			this.AddOrderCreater(new OrderCreaterTws());
+			this.AddOrderCreater(new OrderCreaterCnf());
 			// Each foreign futures market gets its own creator instance; adding another market
 			// means adding another line here with its SymbolMarket.
 			this.AddOrderCreater(new OrderCreaterFrf(Almedor.PELRATOR.TW.MarketLoader.FrFutHSymbolMarket));
@@ -113,9 +114,7 @@ namespace Sors
 		}
 
 		/// <summary>
-		/// Never added to the registry in the private constructor, so this creator is not used by
-		/// Creaters; it is kept the same shape as the others so it can be registered alongside
-		/// them.
+		/// China futures; registered in the private constructor beside the others.
 		/// </summary>
 		private class OrderCreaterCnf : BrokerOrderCreater
 		{
