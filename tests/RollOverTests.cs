@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -46,8 +47,10 @@ public class RollOverTests
         int qty = c_.On(() => inv.LeftQuantity);
         c_.On(() =>
         {
-            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(inv.Row.DataGridView, new object[] { new DataGridViewCellEventArgs(InventoryForm.idxcolAction, inv.Row.Index) });
+            // The mouse is over the button it clicks.
+            Rectangle r = inv.Row.DataGridView.GetCellDisplayRectangle(InventoryForm.idxcolAction, inv.Row.Index, false);
+            Grid(inv, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, r.X + 5, r.Y + 5, 0));
+            Grid(inv, "OnCellClick", new DataGridViewCellEventArgs(InventoryForm.idxcolAction, inv.Row.Index));
             return 0;
         });
         string st = null;
@@ -56,12 +59,18 @@ public class RollOverTests
             Thread.Sleep(100);
             st = c_.On(() => inv.Row.Cells[InventoryForm.idxcolRollOverSt].Value as string);
         }
-        // Filled by the stand-in server (PRICE TXFL4/A5): the row's position moved to the new month, and the row
-        // keeps one cell a column (a stray cell from the swapped button throws when the mouse leaves it).
+        // Filled by the stand-in server (PRICE TXFL4/A5): the row's position moved to the new month, the row
+        // keeps one cell a column, and the mouse leaves the swapped button without the grid throwing.
         Assert.Equal("轉倉完畢!", st);
         Assert.EndsWith("轉倉數量: " + qty, c_.On(() => inv.Row.Cells[InventoryForm.idxcolAction].Value as string));
         Assert.Equal(0, c_.On(() => inv.LeftQuantity));
         Assert.Equal(c_.On(() => inv.Row.DataGridView.ColumnCount), c_.On(() => inv.Row.Cells.Count));
+        c_.On(() => { Grid(inv, "OnMouseLeave", EventArgs.Empty); return 0; });
         c_.On(() => form.DeliveryMonthMods.Remove("RollOverTests"));
+    }
+
+    static void Grid(InventoryData inv, string method, EventArgs e)
+    {
+        typeof(DataGridView).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(inv.Row.DataGridView, new object[] { e });
     }
 }

@@ -220,12 +220,18 @@ namespace Fenvivia
 			return RollOverSt.Normal;
 		}
 
-		/// <summary>Puts a new cell in the row's place idx. Mono's cell indexer inserts it, leaving the old cell after it: that one is removed.</summary>
+		/// <summary>Puts a new cell in the row's place idx. Mono's cell indexer inserts it, leaving the old cell after it: the new cell is taken out,
+		/// the old one removed from idx and the new one put back. A removed cell keeps the column it had, and Mono's grid, which may hold it as
+		/// the cell under the mouse (the clicked button), finds it there when the mouse moves (past the last column, that throws).</summary>
 		private DataGridViewCell SetCell(int idx, DataGridViewCell cell)
 		{
 			this.Row_.Cells[idx] = cell;
 			if (this.Row_.Cells.Count > this.Row_.DataGridView.ColumnCount)
-				this.Row_.Cells.RemoveAt(idx + 1);
+			{
+				this.Row_.Cells.Remove(cell);
+				this.Row_.Cells.RemoveAt(idx);
+				this.Row_.Cells.Insert(idx, cell);
+			}
 			return cell;
 		}
 		RollOverSt RollOverSt_;
