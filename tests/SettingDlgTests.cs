@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Fenvivia;
 using Microsoft.Win32;
@@ -44,6 +45,35 @@ public class SettingDlgTests
         }
         finally
         {
+            tc.Uninitialize();
+        }
+    }
+
+    [Fact]
+    public void AlarmSettingDlg_ClearsALimitTypedAsNoNumber()
+    {
+        const string regKey = @"Software\FenviviaTests\AlarmEdit";
+        Registry.CurrentUser.DeleteSubKeyTree(regKey, false);
+        using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(regKey + @"\Alarm\Limit"))
+            rk.SetValue("S1", "Y,1,100,100,100,N,N");
+        var tc = new BrokerConnectionsTradingCenter(regKey, Path.GetTempPath(), "test", SystemIcons.Application, "test", false);
+        AlarmSettingDlg dlg = new AlarmSettingDlg(tc);
+        try
+        {
+            dlg.UpdateOrderMods(new[] { new TraderStrategy { StrategyName = "S1" } });
+            dlg.Show();
+            // x2 typed into the count limit (1) and the edit ended, as Enter ends it.
+            var grid = (AlarmDGV)typeof(AlarmSettingDlg).GetField("dgvAlarms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
+            grid.CurrentCell = grid.Rows[0].Cells[grid.colMaxCount.Index];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = "x2";
+            grid.EndEdit();
+            Assert.False(grid.IsCurrentCellInEditMode);
+            Assert.Null(grid.CurrentCell.Value);
+        }
+        finally
+        {
+            dlg.Dispose();
             tc.Uninitialize();
         }
     }

@@ -301,6 +301,13 @@ namespace Fenvivia
             }
             base.OnCellEndEdit(e);
         }
+        protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
+        {
+            // Mono parses the typed text with the converter of the cell's uint value, which refuses a non-number where
+            // .NET's grid keeps the text: the cell takes the text and the edit ends, so that OnCellEndEdit checks it.
+            this.CurrentCell.Value = this.CurrentCell.EditedFormattedValue;
+            this.EndEdit();
+        }
         protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
         {
             // 目前值達到上限時, 改顏色標示顯眼些
