@@ -840,9 +840,9 @@ namespace Fenvivia
             }
             if (e.ColumnIndex == colTestConn.Index)
             {
-                // The test needs a Creater object in the selector cell. Any other value, including
-                // an empty cell, shows a message and stops.
-                BrokerConnectionCreaters.Creater connectionCreater = this.dgvConnections.Rows[e.RowIndex].Cells[colSelOCX.Index].Value as BrokerConnectionCreaters.Creater;
+                // The test needs a Creater object (or its text) in the selector cell. Any other
+                // value, including an empty cell, shows a message and stops.
+                BrokerConnectionCreaters.Creater connectionCreater = Tools.CellValue2Item<BrokerConnectionCreaters.Creater>(this.dgvConnections.Rows[e.RowIndex].Cells[colSelOCX.Index]);
                 if (connectionCreater == null)
                 {
                     System.Windows.Forms.MessageBox.Show(String.Format("請先選擇正確的 {0}", this.colSelOCX.HeaderText), this.Text + " 測試", MessageBoxButtons.OK, MessageBoxIcon.Hand);

@@ -276,10 +276,10 @@ namespace Fenvivia
 			rollOverSetting.Clear();
 			foreach (DataGridViewRow row in this.dgvRollOvers.Rows)
 			{
-				AccRec accRec = row.Cells[0].Value as AccRec;
+				AccRec accRec = row.Cells[0].Value == null ? null : Tools.CellValue2AccRec(row.Cells[0].Value);
 				if (accRec == null) continue;
 				String sRollOverMethod = Tools.Object2String(row.Cells[3]);
-				AccMarketDesp accMarketDesp = row.Cells[4].Value as AccMarketDesp;
+				AccMarketDesp accMarketDesp = Tools.CellValue2Item<AccMarketDesp>(row.Cells[4]);
 				// The method comes from the leading digit of the combo text, so "2. ..." gives '2'
 				// - '0' = 2. An empty cell defaults to Spread. Item texts must keep starting with
 				// the enum's digit.

@@ -60,7 +60,7 @@ namespace Fenvivia
         [DllImport("kernel32", EntryPoint = "GetPrivateProfileInt")]
         public static extern int GetPrivateProfileInt(string section, string key, int def, string filePath);
 
-        private static AccRec CellValue2AccRec(object cellValue)
+        public static AccRec CellValue2AccRec(object cellValue)
         {
             AccRec rec = cellValue as AccRec;
             if (rec == null)
@@ -68,6 +68,15 @@ namespace Fenvivia
                 rec = AccRec.FetchAccRec(Object2String(cellValue));
             }
             return rec;
+        }
+
+        /// <summary>
+        /// Under Mono a drop-down cell keeps the picked item as its display text; the text is
+        /// mapped back to the cell's or column's item of that text.
+        /// </summary>
+        public static T CellValue2Item<T>(DataGridViewCell cell) where T : class
+        {
+            return (cell.Value as T) ?? (dgvComboBoxColumn_ItemsFind(cell.OwningColumn as DataGridViewComboBoxColumn, cell as DataGridViewComboBoxCell, cell.Value) as T);
         }
 
         /// <summary>

@@ -1701,7 +1701,7 @@ namespace Fenvivia {
                 symbolsMap.Add(symbolID,
                     new SymbolOrderKey(Tools.Object2String(row.Cells[SymbolsPanel_.colOrderSymbolID.Index]),
                                         symbolMarket,
-                                        row.Cells[colEMethod.Index].Value as EMethodCreater,
+                                        Tools.CellValue2Item<EMethodCreater>(row.Cells[colEMethod.Index]),
                                         Double.Parse((String.IsNullOrEmpty(priceMultipleStr) ? "1" : priceMultipleStr)),
                                         Double.Parse((String.IsNullOrEmpty(myStep) ? "0" : myStep)),
                                         Double.Parse(string.IsNullOrEmpty(buyVtlStr) ? "100.0" : buyVtlStr),
