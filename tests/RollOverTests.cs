@@ -64,4 +64,31 @@ public class RollOverTests
         Assert.Equal(c_.On(() => inv.Row.DataGridView.ColumnCount), c_.On(() => inv.Row.Cells.Count));
         c_.On(() => form.DeliveryMonthMods.Remove("RollOverTests"));
     }
+
+    [Fact]
+    public void RollOverRow_PickedAsText_IsKeptOnSave()
+    {
+        Calls calls;
+        c_.Trader(71, "TXF", "F029000-0098765-", out calls);
+        AccRec acc = AccRec.TryGetAccRec("F029000", "0098765", "");
+        AccMarketDesp fut = Almedor.PELRATOR.TW.MarketLoader.TwFutAccMarket;
+        var rollOver = new InventoryRollOverSetting();
+        bool saved = c_.On(() =>
+        {
+            var dlg = new InventorySettingDlg(c_.Tc);
+            // 修改設定 → 轉倉設定: the drop-down picks (account, month module, method, market) kept as their text, as under Mono; then 儲存.
+            dlg.Shown += (s, e) =>
+            {
+                ((DataGridView)dlg.Controls.Find("dgvRollOvers", true)[0]).Rows.Add(acc.ToString(), "TXF", "M1", "1. 跨月價差委託", fut.ToString());
+                // Opening the tab lists the account's markets in its market cell.
+                ((TabControl)dlg.Controls.Find("tcSettings", true)[0]).SelectedIndex = 1;
+                dlg.DialogResult = DialogResult.OK;
+            };
+            return dlg.Execute(new InventoryCommonSetting(), new InventoryDeliveryMonthMods(), rollOver, c_.Tc.AccRecs);
+        });
+        Assert.True(saved);
+        InventoryRollOverData data = Assert.Single(rollOver.RollOvers);
+        Assert.Same(acc, data.AccRec);
+        Assert.Same(fut, data.AccMarketDesp);
+    }
 }

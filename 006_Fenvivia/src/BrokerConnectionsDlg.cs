@@ -35,6 +35,8 @@ namespace Fenvivia
             this.dgvConnections.CellClick += new DataGridViewCellEventHandler(dgvConnections_CellClick);
             this.dgvConnections.DefaultValuesNeeded += new DataGridViewRowEventHandler(dgvConnections_DefaultValuesNeeded);
             this.dgvConnections.CellDoubleClick += new DataGridViewCellEventHandler(dgvConnections_CellDoubleClick);
+            this.dgvConnections.CellMouseDown += new DataGridViewCellMouseEventHandler(dgvConnections_CellMouseDown);
+            this.dgvConnections.CellContentClick += new DataGridViewCellEventHandler(dgvConnections_CellContentClick);
             this.lbAccount.TextChanged += new EventHandler(lbAccount_TextChanged);
         }
 
@@ -908,6 +910,24 @@ namespace Fenvivia
                 // cell text, which is saved as the last argument of the row's param.
                 DataGridViewCell theCell = this.dgvConnections.Rows[e.RowIndex].Cells[e.ColumnIndex];
                 theCell.Value = this.BrokerTimeJobDlg_.Execute(Tools.Object2String(theCell.Value));
+            }
+        }
+        bool enabledOnMouseDown = false;
+        private void dgvConnections_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            if (e.RowIndex >= 0 && e.ColumnIndex == colEnabled.Index)
+            {
+                enabledOnMouseDown = Tools.Object2<bool>(this.dgvConnections.Rows[e.RowIndex].Cells[e.ColumnIndex]);
+            }
+        }
+        private void dgvConnections_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            // Mono toggles the box from its value after CellClick has run, so a box that CellClick
+            // has just ticked would be unticked again; it stays ticked.
+            if (e.RowIndex >= 0 && e.ColumnIndex == colEnabled.Index && !enabledOnMouseDown && Tools.Object2<bool>(this.dgvConnections.Rows[e.RowIndex].Cells[e.ColumnIndex]))
+            {
+                this.dgvConnections.EndEdit();
+                this.dgvConnections.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = true;
             }
         }
         #endregion
