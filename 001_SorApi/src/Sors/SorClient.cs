@@ -219,9 +219,10 @@ namespace Sors
 
 		public virtual void Initialize(BaseTradingCenter tradingCenter)
 		{
-			// The Taiwan market loader must be initialized before any creator is used, since the
-			// creators read their markets from it.
+			// The Taiwan and China market loaders must be initialized before any creator is used,
+			// since the creators read their markets from them.
 			Almedor.PELRATOR.TW.MarketLoader.Initialize(tradingCenter, BrokerCreater.TwMarketSupport);
+			Almedor.PELRATOR.CN.MarketLoader.Initialize(tradingCenter, BrokerCreater.CnMarketSupport);
 		}
 
 		public virtual BrokerConnection CreateBrokerConnection(BrokerConnectionParam param, BaseTradingCenter tradingCenter)
