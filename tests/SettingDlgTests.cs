@@ -119,12 +119,12 @@ public class SettingDlgOrdersTests
             var dlg = new BrokerConnectionsDlg(c_.Tc);
             DataGridView dgv = (DataGridView)dlg.Controls.Find("dgvConnections", true)[0];
             string text = null;
-            // Closes the window the 測試 click opens: the tester once it lists the accounts it logged in with, or a message.
+            // Closes the modal window the 測試 click opens: the tester once it lists the accounts it logged in with, or a message.
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms)
-                    if (f != dlg && (!(f is BrokerConnectionTester2) || ((DataGridView)f.Controls.Find("dgvSetAccount", true)[0]).Rows.Count > 1))
+                    if (f != dlg && f.Modal && (!(f is BrokerConnectionTester2) || ((DataGridView)f.Controls.Find("dgvSetAccount", true)[0]).Rows.Count > 1))
                     {
                         text = f.Text;
                         f.Close();
