@@ -59,7 +59,7 @@ namespace Fenvivia
       {
         if (row.IsNewRow) continue;
 
-        AccRec accRec = row.Cells[colAccRec.Index].Value == null ? null : Tools.CellValue2AccRec(row.Cells[colAccRec.Index].Value);
+        AccRec accRec = Tools.CellValue2AccRec(row.Cells[colAccRec.Index]);
         if (accRec == null) continue;
 
         AccMarket accMkt = AccMarket.None;
@@ -195,7 +195,7 @@ namespace Fenvivia
         {
           foreach (DataGridViewRow row in dgvAccRecs.Rows)
           {
-            if (row.Index != e.RowIndex && row.Cells[colAccRec.Index].Value != null && Object.ReferenceEquals(acc, Tools.CellValue2AccRec(row.Cells[colAccRec.Index].Value)))
+            if (row.Index != e.RowIndex && Object.ReferenceEquals(acc, Tools.CellValue2AccRec(row.Cells[colAccRec.Index])))
             {
               e.Cancel = true;
               MessageBox.Show(string.Format("此 {0} 已設定!!", this.colAccRec.HeaderText), "帳號群組設定", MessageBoxButtons.OK, MessageBoxIcon.Error);

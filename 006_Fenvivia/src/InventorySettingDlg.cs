@@ -276,7 +276,7 @@ namespace Fenvivia
 			rollOverSetting.Clear();
 			foreach (DataGridViewRow row in this.dgvRollOvers.Rows)
 			{
-				AccRec accRec = row.Cells[0].Value == null ? null : Tools.CellValue2AccRec(row.Cells[0].Value);
+				AccRec accRec = Tools.CellValue2AccRec(row.Cells[0]);
 				if (accRec == null) continue;
 				String sRollOverMethod = Tools.Object2String(row.Cells[3]);
 				AccMarketDesp accMarketDesp = Tools.CellValue2Item<AccMarketDesp>(row.Cells[4]);

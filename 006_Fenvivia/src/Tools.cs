@@ -60,7 +60,7 @@ namespace Fenvivia
         [DllImport("kernel32", EntryPoint = "GetPrivateProfileInt")]
         public static extern int GetPrivateProfileInt(string section, string key, int def, string filePath);
 
-        public static AccRec CellValue2AccRec(object cellValue)
+        private static AccRec CellValue2AccRec(object cellValue)
         {
             AccRec rec = cellValue as AccRec;
             if (rec == null)
@@ -68,6 +68,15 @@ namespace Fenvivia
                 rec = AccRec.FetchAccRec(Object2String(cellValue));
             }
             return rec;
+        }
+
+        /// <summary>
+        /// The account in an account drop-down cell, picked as the item or (under Mono) as its
+        /// text; null for an empty cell.
+        /// </summary>
+        public static AccRec CellValue2AccRec(DataGridViewCell cell)
+        {
+            return cell.Value == null ? null : CellValue2AccRec(cell.Value);
         }
 
         /// <summary>
