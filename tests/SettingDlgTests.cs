@@ -22,15 +22,20 @@ public class SettingDlgTests
         Assert.Equal("93000=0,134500=2", jobs.PersistentString);
     }
 
+    /// <summary>A trading center whose alarm limits for strategy S1 are: enabled, at most 1 order, 100 lots in
+    /// total, 100 rejects, 100 lots an order.</summary>
+    static BrokerConnectionsTradingCenter AlarmCenter(string regKey)
+    {
+        Registry.CurrentUser.DeleteSubKeyTree(regKey, false);
+        using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(regKey + @"\Alarm\Limit"))
+            rk.SetValue("S1", "Y,1,100,100,100,N,N");
+        return new BrokerConnectionsTradingCenter(regKey, Path.GetTempPath(), "test", SystemIcons.Application, "test", false);
+    }
+
     [Fact]
     public void AlarmSettingDlg_RejectsTheOrderPastTheCountLimit()
     {
-        const string regKey = @"Software\FenviviaTests\Alarm";
-        Registry.CurrentUser.DeleteSubKeyTree(regKey, false);
-        // Enabled, at most 1 order, 100 lots in total, 100 rejects, 100 lots an order.
-        using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(regKey + @"\Alarm\Limit"))
-            rk.SetValue("S1", "Y,1,100,100,100,N,N");
-        var tc = new BrokerConnectionsTradingCenter(regKey, Path.GetTempPath(), "test", SystemIcons.Application, "test", false);
+        var tc = AlarmCenter(@"Software\FenviviaTests\Alarm");
         try
         {
             TraderStrategy strategy = new TraderStrategy { StrategyName = "S1" };
@@ -53,11 +58,7 @@ public class SettingDlgTests
     [Fact]
     public void AlarmSettingDlg_ClearsALimitTypedAsNoNumber()
     {
-        const string regKey = @"Software\FenviviaTests\AlarmEdit";
-        Registry.CurrentUser.DeleteSubKeyTree(regKey, false);
-        using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(regKey + @"\Alarm\Limit"))
-            rk.SetValue("S1", "Y,1,100,100,100,N,N");
-        var tc = new BrokerConnectionsTradingCenter(regKey, Path.GetTempPath(), "test", SystemIcons.Application, "test", false);
+        var tc = AlarmCenter(@"Software\FenviviaTests\AlarmEdit");
         AlarmSettingDlg dlg = new AlarmSettingDlg(tc);
         try
         {
