@@ -20,6 +20,8 @@ public class OrderCenter : IDisposable
     public const string RegKey = @"Software\FenviviaOrdersTests";
     public BrokerConnectionsTradingCenter Tc;
     Process server_;
+    /// <summary>The stand-in server's log: its "<- " lines are the requests it received.</summary>
+    public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
     Control invoker_;
     Thread ui_;
     // A new log folder each run: the order server numbers its orders from 1 again, and orders kept by an
@@ -33,7 +35,7 @@ public class OrderCenter : IDisposable
         server_ = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(bin, "SorServer.exe"), port, Path.Combine(bin, "accounts.txt"))) { UseShellExecute = false, RedirectStandardOutput = true });
         // Connect only once the server listens, and keep reading its log so that it never blocks on a full pipe.
         Assert.StartsWith("SorServer: listening", server_.StandardOutput.ReadLine());
-        server_.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+        new Thread(() => { string line; while ((line = server_.StandardOutput.ReadLine()) != null) Received.Enqueue(line); }) { IsBackground = true }.Start();
         EMethodCreater_OrigEType.Register();
         Almedor.PELRATOR.TW.MarketLoader.Initialize(null, Almedor.PELRATOR.TW.MarketSupport.TwStk | Almedor.PELRATOR.TW.MarketSupport.TwFut);
         Almedor.PELRATOR.CN.MarketLoader.Initialize(null, Almedor.PELRATOR.CN.MarketSupport.CnFut);
@@ -46,6 +48,7 @@ public class OrderCenter : IDisposable
         EMethodCreater em = EMethodCreater.GetEMethodCreater("使用EType");
         st.SymbolsMap.Add("TSMC", new SymbolOrderKey("2330", stk, em));
         st.SymbolsMap.Add("TXF", new SymbolOrderKey("TXFL4", fut, em));
+        st.SymbolsMap.Add("MXF", new SymbolOrderKey("MXFL4", fut, em));
         st.SymbolsMap.Add("RBT", new SymbolOrderKey("rb2705", SymbolMarketManager.GetSymbolMarketByDesp("CnFut"), EMethodCreater.GetEMethodCreater("投機平今優先")));
         mods.Add(st);
         Assert.True(string.IsNullOrEmpty(mods.Save(RegKey)));

@@ -161,8 +161,11 @@ public class SettingDlgOrdersTests
             var panel = new AccGroupPanel();
             panel.SetAccRecs(c_.Tc.AccRecs);
             panel.AttachTo(mods);
-            // Under Mono the account picked from the drop-down is kept in the cell as its text.
-            ((DataGridView)panel.Controls.Find("dgvAccRecs", true)[0]).Rows.Add(acc.ToString(), 2);
+            // Under Mono the account picked from the drop-down is kept in the cell as its text, and a cell left
+            // without a pick holds empty text: that row is not saved.
+            var dgv = (DataGridView)panel.Controls.Find("dgvAccRecs", true)[0];
+            dgv.Rows.Add(acc.ToString(), 2);
+            dgv.Rows.Add("", 1);
             return panel.SaveCurrentSetting();
         });
         Assert.Same(acc, Assert.Single(saved).AccRec);

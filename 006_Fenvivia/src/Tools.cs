@@ -72,11 +72,11 @@ namespace Fenvivia
 
         /// <summary>
         /// The account in an account drop-down cell, picked as the item or (under Mono) as its
-        /// text; null for an empty cell.
+        /// text; null for an empty cell (under Mono an untouched cell holds empty text).
         /// </summary>
         public static AccRec CellValue2AccRec(DataGridViewCell cell)
         {
-            return cell.Value == null ? null : CellValue2AccRec(cell.Value);
+            return Object2String(cell.Value) == string.Empty ? null : CellValue2AccRec(cell.Value);
         }
 
         /// <summary>

@@ -16,8 +16,10 @@ namespace Sors
         public BOrderFrf(IBrokerOrderOwner owner, AccRec accRec, BrokerSymbol bsymb, int newDeliveryYYYYMM, int qtyInventory, OrderEType etype) :
             base(owner, accRec, bsymb, qtyInventory, etype)
         {
-            // The delivery month is not used here, unlike the Taiwan futures order.
+            // The delivery month is not used here, unlike the Taiwan futures order; the order
+            // closes the inventory, so it takes the opposite of the original side.
             SetSymbol(bsymb);
+            StrBSCode1_ = (StrOrigBS_ == "B") ? "S" : "B";
             PriceType_ = (sbyte)'M';
             StrPrice_ = string.Empty;
             TIF_char_ = (sbyte)'I';
@@ -26,6 +28,7 @@ namespace Sors
             base(owner, accRec, bsymb, qtyInventory)
         {
             SetSymbol(bsymb);
+            StrBSCode1_ = (StrOrigBS_ == "B") ? "S" : "B";
             PriceType_ = (sbyte)'M';
             StrPrice_ = string.Empty;
             TIF_char_ = (sbyte)'I';

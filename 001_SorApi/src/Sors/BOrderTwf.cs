@@ -16,13 +16,13 @@ namespace Sors
         {
             // With a new delivery month this becomes a spread of the form "symbol/code".
             TwfSymbID_ = Almedor.PELRATOR.TW.MarketLoader.GetTwFutSymbolIDFull(bsymb);
+            // Leg 1 closes the inventory, so it takes the opposite of the original side; for the
+            // spread, leg 2 keeps the original side, e.g. an original "B" gives leg 1 "S" and leg 2 "B".
+            StrBSCode1_ = (StrOrigBS_ == "B") ? "S" : "B";
             if (newDeliveryYYYYMM != 0)
             {
                 TwfSymbID_ += "/" + Almedor.PELRATOR.TW.MarketLoader.ToTwFutCode(newDeliveryYYYYMM, BrokerSymbolKind.Future);
-                // For the spread, leg 2 keeps the original side and leg 1 takes the opposite, e.g.
-                // an original "B" gives leg 1 "S" and leg 2 "B".
                 StrBSCode2_ = StrOrigBS_;
-                StrBSCode1_ = (StrBSCode2_=="B") ? "S" : "B";
             }
             // Inventory orders go at market with an empty price string and TIF 'I'.
             PriceType_ = (sbyte)'M';
@@ -33,11 +33,11 @@ namespace Sors
             base(owner, accRec, bsymb, qtyInventory)
         {
             TwfSymbID_ = Almedor.PELRATOR.TW.MarketLoader.GetTwFutSymbolIDFull(bsymb);
+            StrBSCode1_ = (StrOrigBS_ == "B") ? "S" : "B";
             if (newDeliveryYYYYMM != 0)
             {
                 TwfSymbID_ += "/" + Almedor.PELRATOR.TW.MarketLoader.ToTwFutCode(newDeliveryYYYYMM, BrokerSymbolKind.Future);
                 StrBSCode2_ = StrOrigBS_;
-                StrBSCode1_ = (StrBSCode2_ == "B") ? "S" : "B";
             }
             PriceType_ = (sbyte)'M';
             StrPrice_ = string.Empty;

@@ -29,8 +29,8 @@ namespace Sors
 		{
 			public OrderCreaterTwf() : base(Almedor.PELRATOR.TW.MarketLoader.TwFutSymbolMarket) { }
 			/// <summary>
-			/// Close gives a plain closing order; the other methods give the spread to the new
-			/// delivery month.
+			/// Only the Spread method gives the spread to the new delivery month; the others give a
+			/// plain order in the symbol's own month.
 			/// </summary>
 			public override BrokerOrder CreateRollOverOrder(IBrokerOrderOwner owner,
 				AccRec accRec, BrokerSymbol bsymb, int newDeliveryYYYYMM,
@@ -38,7 +38,7 @@ namespace Sors
 			{
 				if (!this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 					return null;
-				return new BOrderTwf(owner, accRec, bsymb, (method == InventoryRollOverMethod.Close) ? 0 : newDeliveryYYYYMM, qtyInventory, etype);
+				return new BOrderTwf(owner, accRec, bsymb, (method == InventoryRollOverMethod.Spread) ? newDeliveryYYYYMM : 0, qtyInventory, etype);
 			}
 			public override BrokerOrder CreateBrokerOrder(IBrokerOrderOwner owner,
 				AccRec accRec, BrokerSymbol bsymb, OrderPType ptype, double pri,
