@@ -73,7 +73,8 @@ public class RollOverTests
         }
         InventoryForm form = c_.Tc.InventoryForm_;
         AccRec acc = AccRec.TryGetAccRec("F029000", "0098765", "");
-        string key = new BrokerSymbol(apSymbol + "L4").SymbolKey;
+        var symbol = new BrokerSymbol(apSymbol + "L4");
+        string key = symbol.SymbolKey;
         c_.On(() =>
         {
             form.DeliveryMonthMods.Remove("RollOverTests");
@@ -81,7 +82,7 @@ public class RollOverTests
             form.RollOverSetting.Clear();
             // No forced roll-over at the set time: the row waits for its button.
             form.RollOverSetting.IsForceRollOver = false;
-            form.RollOverSetting.Add(acc, new BrokerSymbol(apSymbol + "L4").SymbolID, "RollOverTests", method, Almedor.PELRATOR.TW.MarketLoader.TwFutAccMarket);
+            form.RollOverSetting.Add(acc, symbol.SymbolID, "RollOverTests", method, Almedor.PELRATOR.TW.MarketLoader.TwFutAccMarket);
             form.InventoryTable.ClearAll();
             c_.Tc.QueryInventory();
             return 0;
