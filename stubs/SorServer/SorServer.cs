@@ -25,7 +25,7 @@ namespace SorServer
 
     class Order
     {
-        public string OrdKey, AccKey, Symbol, Exchg, Side, PriType, Pri;
+        public string OrdKey, AccKey, Symbol, Exchg, Side, Side2, PriType, Pri;
         public int Mkt, Qty, Leaves, Cum, TDay;
         public double CumAmt;
     }
@@ -205,7 +205,7 @@ namespace SorServer
             var ord = new Order
             {
                 OrdKey = "S" + (++OrdSeq_).ToString("00000"), AccKey = acc.Key, Mkt = mkt,
-                Symbol = Get(kv, "Symbol"), Exchg = Get(kv, "Exchg"), Side = side, PriType = ptype, Pri = pri,
+                Symbol = Get(kv, "Symbol"), Exchg = Get(kv, "Exchg"), Side = side, Side2 = Get(kv, "Side2"), PriType = ptype, Pri = pri,
                 Qty = qty, Leaves = qty, TDay = int.Parse(DateTime.Today.ToString("yyyyMMdd")),
             };
             Orders_.Add(ord);
@@ -232,10 +232,18 @@ namespace SorServer
             ord.Leaves = 0;
             Dictionary<string, int> pos;
             if (!Pos_.TryGetValue(ord.AccKey, out pos)) Pos_[ord.AccKey] = pos = new Dictionary<string, int>();
-            string key = ord.Symbol + "\t" + ord.Exchg + "\t" + ord.Mkt;
-            int cur;
-            pos.TryGetValue(key, out cur);
-            pos[key] = cur + (ord.Side == "B" ? qty : -qty);
+            // A spread LEG1/CODE books leg 1 with Side and leg 2 (LEG1's month code replaced by CODE) with Side2
+            string[] legs = ord.Symbol.Split('/');
+            var books = legs.Length == 2
+                ? new[] { Tuple.Create(legs[0], ord.Side), Tuple.Create(legs[0].Remove(legs[0].Length - 2) + legs[1], ord.Side2) }
+                : new[] { Tuple.Create(ord.Symbol, ord.Side) };
+            foreach (var book in books)
+            {
+                string key = book.Item1 + "\t" + ord.Exchg + "\t" + ord.Mkt;
+                int cur;
+                pos.TryGetValue(key, out cur);
+                pos[key] = cur + (book.Item2 == "B" ? qty : -qty);
+            }
             ses.Send("RPT\t" + Report(ord, "Fill", string.Empty));
         }
 
