@@ -171,6 +171,10 @@ namespace Almedor.PELRATOR.TW
                 // month.
                 if (bsymb.StrikePrice1 != bsymb.StrikePrice2 && bsymb.DeliveryYYYYMM1 >= bsymb.DeliveryYYYYMM2)
                     return string.Empty;
+                if (bsymb.StrikePrice1 != bsymb.StrikePrice2)
+                    return string.Format("{0}{1:D5}{2}/{3:D5}{4}",
+                                         bsymb.SymbolID, bsymb.IntStrikePrice1, ToTwFutCode(bsymb.DeliveryYYYYMM1, bsymb.Kind1),
+                                         bsymb.IntStrikePrice2, ToTwFutCode(bsymb.DeliveryYYYYMM2, bsymb.Kind2));
                 return string.Format("{0}{1:D5}{2}/{3}",
                                      bsymb.SymbolID, bsymb.IntStrikePrice1, ToTwFutCode(bsymb.DeliveryYYYYMM1, bsymb.Kind1),
                                      ToTwFutCode(bsymb.DeliveryYYYYMM2, bsymb.Kind2));
