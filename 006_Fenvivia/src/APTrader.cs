@@ -196,9 +196,9 @@ namespace Fenvivia
         }
 
         /// <summary>
-        /// Scans orders waiting to be switched to market price or cancelled. Only a leading run of
-        /// finished entries is removed; an entry still waiting stops the count, so finished entries
-        /// after it stay until a later tick. Example: states [done, wait, done] remove 1 entry.
+        /// Scans orders waiting to be switched to market price or cancelled. Every finished entry
+        /// is removed; entries still waiting are kept in their order. Example: states
+        /// [done, wait, done] remove 2 entries.
         /// </summary>
         private void AutoChgToMarketTimerWork()
         {
@@ -264,14 +264,18 @@ namespace Fenvivia
 
                 if (isRemoveOrderToChgMarket)
                 {
-                    // removeCount grows only while every entry so far has been removed, which
-                    // keeps RemoveRange(0, removeCount) limited to the front run.
-                    if (removeCount == i) ++removeCount;
+                    // removeCount counts finished entries; kept entries are shifted forward over
+                    // them so the tail can be removed at once.
+                    ++removeCount;
+                }
+                else if (removeCount > 0)
+                {
+                    this.ChgToMarketAPOrders_[i - removeCount] = apOrder;
                 }
             }
             if (removeCount > 0)
             {
-                this.ChgToMarketAPOrders_.RemoveRange(0, removeCount);
+                this.ChgToMarketAPOrders_.RemoveRange(this.ChgToMarketAPOrders_.Count - removeCount, removeCount);
             }
         }
 
