@@ -145,7 +145,7 @@ namespace Fenvivia
         protected bool CreateBrokerOrder(List<APTrader.Symbol> symbols, APOrder apOrder, AccQty acc //
             , ref SNewOrder SOrder, InventoryTable invTable, ref string result)
         {
-            // Price and type are saved because each leg overwrites SOrder; the price is restored
+            // Price and type are saved because each leg overwrites SOrder; both are restored
             // after the loop and on failure.
             double orderPrice = SOrder.Price_;
             OrderPType orderPType = SOrder.PType_;
@@ -193,10 +193,12 @@ namespace Fenvivia
                 if (smb.CreateBrokerOrder(this.QtySplit, apOrder, acc, ref SOrder, invTable, ref result, iPriceStep) == false)
                 {
                     SOrder.Price_ = orderPrice;
+                    SOrder.PType_ = orderPType;
                     return false;
                 }
             }
             SOrder.Price_ = orderPrice;
+            SOrder.PType_ = orderPType;
             return true;
         }
 
