@@ -75,8 +75,15 @@ namespace Fenvivia
 				default                              : SetConnectionState(st,result) ; ThrMessageLoop() ; break ;
 				}
 			}
-			catch
+			catch(System.Exception ex)
 			{
+				try
+				{
+					SetConnectionState(BrokerConnectionState.Error, ex.GetBaseException().Message) ;
+				}
+				catch
+				{
+				}
 			}
 			// Earlier exceptions are swallowed so that destroy still runs on this thread.
 			try
