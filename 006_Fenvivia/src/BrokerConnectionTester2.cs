@@ -35,6 +35,7 @@ namespace Fenvivia
             while (dgvSetAccount.Rows.Count > 0)
             {
                 if (!dgvSetAccount.Rows[0].IsNewRow) dgvSetAccount.Rows.RemoveAt(0);
+                else break;
             }
             // Rows whose AccKey equals this value start out checked.
             currentAccount = String.IsNullOrEmpty(defAccout) ? String.Empty : defAccout;
@@ -118,6 +119,7 @@ namespace Fenvivia
             newRow.CreateCells(dgvSetAccount, new Object[] { false, "不設定預設帳號" });
             if (sender.AccRecs.Count > 0)
             {
+                dgvSetAccount.Rows.Clear();
                 dgvSetAccount.Rows.Add(newRow);
                 foreach (AccRec item in sender.AccRecs)
                 {
