@@ -273,7 +273,7 @@ namespace Fenvivia {
                     this.Owner_.BrokerOrderCanceledForChgPri(
                         this
                         , thisCanceled
-                        , (((this.Owner_ as Fenvivia.APOrder).IsChgByMC)
+                        , ((this.Owner_ is Fenvivia.APOrder && (this.Owner_ as Fenvivia.APOrder).IsChgByMC)
                             ? (this.ChgNewPtype) : ((this.ChgNewPri_ == double.MinValue)
                                 ? Fenvivia.OrderPType.Market : Fenvivia.OrderPType.Limit))
                         , ChgNewPri_
@@ -437,6 +437,9 @@ namespace Fenvivia {
         /// <summary>從未指定委託單取得回報狀態與委託單號。</summary>
         /// <param name="uorder"></param>
         public virtual void AssignFromUnmappedReport(BrokerOrderUnmapped uorder) {
+            int prevCanceledQty = this.CanceledQuantity_;
+            int prevFilledQty = this.FilledQuantity_;
+            double prevFilledAmount = this.FilledAmount_;
             this.OrderNo_ = uorder.OrderNo_;
             if (this.CanceledQuantity_ < uorder.CanceledQuantity_) {
                 this.CanceledQuantity_ = uorder.CanceledQuantity_;
@@ -458,8 +461,8 @@ namespace Fenvivia {
             }
             else {
                 this.SetSubmitted(uorder.OrderStatus < BrokerOrderStatus.Submitted ? BrokerResultType.NewOrderResult : BrokerResultType.NewOrderReport);
-                if (this.CanceledQuantity_ > 0) this.SetCanceledQty(this.CanceledQuantity_, (this.FilledQuantity_ == 0));
-                if (this.FilledQuantity_ > 0) this.SetFilledQty(this.FilledQuantity_, this.FilledAmount_);
+                if (this.CanceledQuantity_ > prevCanceledQty) this.SetCanceledQty(this.CanceledQuantity_ - prevCanceledQty, (this.FilledQuantity_ == 0));
+                if (this.FilledQuantity_ > prevFilledQty) this.SetFilledQty(this.FilledQuantity_ - prevFilledQty, this.FilledAmount_ - prevFilledAmount);
             }
             this.TDayYYYYMMDD = uorder.TDayYYYYMMDD_;
             this.OrigOrderKey = uorder.OrigOrderKey_;
