@@ -97,7 +97,7 @@ namespace Fenvivia
 		public BrokerOrder CreateRollOverOrder( IBrokerOrderOwner owner, AccRec accRec, BrokerSymbol bsymb, Int32 newDeliveryYYYYMM, Int32 qtyInventory, InventoryRollOverMethod method, AccMarketDesp accMarket, OrderEType exitType)
 		{
 			BrokerOrderCreater creater;
-			if ( ! TryGetValue( accMarket.DefaultSymbolMarket, out creater))
+			if ( ! TryGetValue( accMarket.DefaultSymbolMarket, out creater) || creater == null)
 			{
 				return null;
 			}
