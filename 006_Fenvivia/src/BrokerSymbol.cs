@@ -315,7 +315,14 @@ namespace Fenvivia {
 				} else {
 					// Leg 2 is parsed before leg 1, and both write the shared StrikePriceMul_. The
 					// multiplier parsed from leg 1 therefore overwrites the one from leg 2.
-					this.Kind2_ = TryParseID(value.Substring(dotIndex + 1).TrimStart(), out this.DeliveryYYYYMM2_, out this.StrikePrice2_, out this.StrikePriceMul_);
+					string leg2 = value.Substring(dotIndex + 1).TrimStart();
+					this.Kind2_ = TryParseID(leg2, out this.DeliveryYYYYMM2_, out this.StrikePrice2_, out this.StrikePriceMul_);
+					int dot2;
+					if (this.Kind2_ == 0 && (dot2 = leg2.IndexOf('.')) > 0) {
+						this.Kind2_ = TryParseID(leg2.Substring(dot2 + 1), out this.DeliveryYYYYMM2_, out this.StrikePrice2_, out this.StrikePriceMul_);
+						if (this.Kind2_ != 0)
+							this.SymbolID2_ = leg2.Substring(0, dot2).Trim();
+					}
 					// 如果 leg2 不是善良的商品則整個商品就不是複式
 					if (this.Kind2_ == 0) {
 						this.Kind_ = BrokerSymbolKind.Unknow;
@@ -454,8 +461,10 @@ namespace Fenvivia {
 
 		public override bool Equals(object obj) { return this.CompareTo(obj) == 0; }
 		public override int GetHashCode() {
-			// The hash is taken from the full save string, which includes the exchange and leg 2.
-			return this.SymbolSaveStr.GetHashCode();
+			// The hash is taken from the same fields that CompareTo compares.
+			return ((int)this.Kind_ * 31 + (this.SymbolID_ == null ? 0 : this.SymbolID_.GetHashCode()))
+				^ (this.SymbolID2_ == null ? 0 : this.SymbolID2_.GetHashCode())
+				^ this.DeliveryYYYYMM_ ^ this.StrikePrice_.GetHashCode();
 		}
 		#endregion
 	}
