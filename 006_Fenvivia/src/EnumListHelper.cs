@@ -22,7 +22,7 @@ namespace Fenvivia
                 FieldInfo fieldInfo = enumType.GetField(item);
                 DescriptionAttribute[] descriptions = (DescriptionAttribute[])(fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false));
 
-                dict.Add(descriptions.Length > 0 ? descriptions[0].Description : item, item);
+                dict[descriptions.Length > 0 ? descriptions[0].Description : item] = item;
             }
 
             _cache.Add(enumType, dict);
