@@ -39,11 +39,12 @@ namespace Fenvivia
 
         public string ToTwNormal(double strikePrice)
         {
+            decimal scaled = (decimal)strikePrice;
             if (Mul_ > 1)
-                strikePrice *= Mul_;
+                scaled *= Mul_;
             // The fraction is truncated after scaling. For example, Mul 1000 and 9.5 give "09500".
             // A Mul of 0 or 1 leaves the price unscaled.
-            return ((int)strikePrice).ToString("D5");
+            return ((int)scaled).ToString("D5");
         }
         
 
