@@ -57,7 +57,7 @@ namespace Fenvivia
                 reqFTP.Method = WebRequestMethods.Ftp.UploadFile;
                 // Open the file to upload
                 stream = reqFTP.GetRequestStream();
-                fs = File.Open(strLogName_, FileMode.Open);
+                fs = File.Open(strLogName_, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 long total = fs.Length;
                 long Current = 0;
                 byte[] buff = new byte[1024];//每次传1K 
