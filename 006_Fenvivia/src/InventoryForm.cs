@@ -293,13 +293,13 @@ namespace Fenvivia
         {
             var accRec = this.cbAccRec.SelectedItem as AccRec;
             var invKind = this.cbInvKind.SelectedItem as InvKindItem;
-            // With no current row or an incomplete choice, only Add stays enabled; Change and Go
-            // to need both an original key and a full new key.
+            // With no current row or an incomplete choice, Change and Go to are disabled, and Add
+            // stays enabled only when both combo boxes have a selection.
             if (this.edSymbolKey.Tag == null || this.cbAccRec.Tag == null || this.cbInvKind.Tag == null
                 || accRec == null || invKind == null)
             {
                 this.btnChgKey.Enabled = false;
-                this.btnAdd.Enabled = true;
+                this.btnAdd.Enabled = accRec != null && invKind != null;
                 this.btnGoto.Enabled = false;
                 return;
             }
