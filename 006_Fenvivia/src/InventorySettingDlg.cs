@@ -473,13 +473,19 @@ namespace Fenvivia
 
 		private void btnImportDeliveryMonth_Click(object sender, EventArgs e)
 		{
+			dgvDeliveryMonthsSaveCurrent();
 			InventoryDeliveryMonthMods srcMods = new InventoryDeliveryMonthMods();
 			srcMods.AssignFrom(this.CurrentDeliveryMonthMods_);
-			if (Tools.ImportMods(srcMods, "交易月份模組")) this.InitControls(srcMods);
+			if (Tools.ImportMods(srcMods, "交易月份模組"))
+			{
+				this.CurrentDeliveryMonthModName_ = null;
+				this.InitControls(srcMods);
+			}
 		}
 
 		private void btnExportDeliveryMonth_Click(object sender, EventArgs e)
 		{
+			dgvDeliveryMonthsSaveCurrent();
 			Tools.ExportMods(this.CurrentDeliveryMonthMods_, "交易月份模組");
 		}
 		
