@@ -512,7 +512,7 @@ namespace Fenvivia
             else if (MCTPName == MCTPList.KGIMCTP)
             {
                 string path = Path.Combine(GetStartupPath(Application.StartupPath), "logs");
-                string[] evtavikLogs = Directory.GetFiles(path, "*.txt", SearchOption.AllDirectories);
+                string[] evtavikLogs = Directory.Exists(path) ? Directory.GetFiles(path, "*.txt", SearchOption.AllDirectories) : new string[0];
                 List<string> evtavikLogsInThree = new List<string>();
                 evtavikLogsInThree = getFilesInThreeDays(evtavikLogs);
                 if (evtavikLogs.Length > 0)
@@ -550,7 +550,7 @@ namespace Fenvivia
             else if (MCTPName == MCTPList.RHCTPMCTP)
             {
                 string RHPath = @"C:\MC-CTP\Logs";
-                string[] RHLogFiles = Directory.GetFiles(RHPath);
+                string[] RHLogFiles = Directory.Exists(RHPath) ? Directory.GetFiles(RHPath) : new string[0];
                 if (RHLogFiles.Length > 0)
                 {
                     List<string> RHLogFilesInThree = getFilesInThreeDays(RHLogFiles);
@@ -559,7 +559,7 @@ namespace Fenvivia
                 }
 
                 string RHPath2 = @"C:\RHCTPMCTP\Log\Order\";
-                string[] RHLogFiles2 = Directory.GetFiles(RHPath2, "*.*", SearchOption.AllDirectories);
+                string[] RHLogFiles2 = Directory.Exists(RHPath2) ? Directory.GetFiles(RHPath2, "*.*", SearchOption.AllDirectories) : new string[0];
                 if (RHLogFiles2.Length > 0)
                 {
                     List<string> RHLogFilesInThree2 = getFilesInThreeDays(RHLogFiles2);
@@ -880,7 +880,7 @@ namespace Fenvivia
                       {
                         if (!string.IsNullOrEmpty(splSalesperson[i]) && mailRegex.IsMatch(splSalesperson[i]))
                         {
-                          this.cc.Add(new MailAddress(splSalesperson[i], "營業員"));
+                          this.cc.Add(new MailAddress(mailRegex.Match(splSalesperson[i]).Value, "營業員"));
                         }
                       }
                     }
