@@ -61,13 +61,22 @@ namespace Fenvivia
                 }
                 sleepTime = 0;
 
-                WebRequest request = WebRequest.Create(msg.URL);
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                StreamReader sr = (msg.CodePage > 0)
-                    ? new StreamReader(response.GetResponseStream(), Encoding.GetEncoding(msg.CodePage))
-                    : new StreamReader(response.GetResponseStream());
-
-                string result = sr.ReadToEnd(); //讀取實際傳回的訊息
+                string result;
+                try
+                {
+                    WebRequest request = WebRequest.Create(msg.URL);
+                    using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                    using (StreamReader sr = (msg.CodePage > 0)
+                        ? new StreamReader(response.GetResponseStream(), Encoding.GetEncoding(msg.CodePage))
+                        : new StreamReader(response.GetResponseStream()))
+                    {
+                        result = sr.ReadToEnd(); //讀取實際傳回的訊息
+                    }
+                }
+                catch (Exception ex)
+                {
+                    result = ex.Message;
+                }
                 if (!string.IsNullOrEmpty(msg.SuccessKeyword))
                 {
                     if (result.IndexOf(msg.SuccessKeyword) >= 0)
