@@ -394,6 +394,14 @@ namespace Fenvivia
 					this.Owner_.CommonSetting.InventoryExitType,
 					out errmsg);
 
+			if (this.RollOverOrder_ == null)
+			{
+				// No order is working, so the reservation is given back and a retry is offered.
+				this.BookingQuantity_ -= qty;
+				this.Row_.Cells[InventoryForm.idxcolBookingQuantity].Value = this.BookingQuantity_;
+				this.RollOverSt_ = RollOverSt.ProcessedError;
+				this.Row_.Cells[InventoryForm.idxcolRollOverSt].Value = (rolldat.Method == InventoryRollOverMethod.Close) ? "平倉失敗!" : "轉倉失敗!";
+			}
 			this.Row_.Cells[InventoryForm.idxcolAction].Value = errmsg;
 			string msg = string.Empty;
 			switch (rolldat.Method)
@@ -531,6 +539,12 @@ namespace Fenvivia
 							this.Row_.Cells[InventoryForm.idxcolAction].Value = errmsg;
 							this.TradingCenter_.WriteLogMsg(MessageLevel.Information, string.Format("轉新倉送單:{0}/{1} [{2}]: {3}",
 								this.AccRec_, newSymbol, qty, errmsg));
+						}
+						// Without a working new-month order the row would stay in ProcessingNew.
+						if (this.RollOverOrder_ == null)
+						{
+							this.RollOverSt_ = RollOverSt.ProcessedError;
+							this.Row_.Cells[InventoryForm.idxcolRollOverSt].Value = "轉倉失敗!";
 						}
 					}
 					else if (this.RollOverMethod_ == InventoryRollOverMethod.Close)
