@@ -329,8 +329,8 @@ namespace Fenvivia
                 }
                 else
                 {
-                    // Default ladder. The band 150 <= p < 100 can never be true, so every price
-                    // from 150 up gets tick 5.
+                    // Default ladder. Prices from 150 below 1000 get tick 1, and every price
+                    // from 1000 up gets tick 5.
                     if (dInputPrice < 5)
                     {
                         dTickPirce = 0.01;
@@ -347,7 +347,7 @@ namespace Fenvivia
                     {
                         dTickPirce = 0.5;
                     }
-                    else if (150.0 <= dInputPrice && dInputPrice < 100.0)
+                    else if (150.0 <= dInputPrice && dInputPrice < 1000.0)
                     {
                         dTickPirce = 1;
                     }
@@ -358,7 +358,7 @@ namespace Fenvivia
                 }
 
                 //依輸入的合約, 價格, 方向來判斷最小跳動單位
-                dInputPrice = dInputPrice - (dInputPrice % dTickPirce);
+                dInputPrice = (double)((decimal)dInputPrice - ((decimal)dInputPrice % (decimal)dTickPirce));
                 if (sideBS == OrderSide.Buy) dInputPrice += dTickPirce;
                 else dInputPrice -= dTickPirce;
 
