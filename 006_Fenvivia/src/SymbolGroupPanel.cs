@@ -88,7 +88,7 @@ namespace Fenvivia
                 {
                     // The cell holds either a single multiple or "multiple,buyVol,sellVol,rate".
                     // With four or more parts, only the first four are used.
-                    arrPrice = row.Cells[idxcolPriceMultiple].Value.ToString().Split(',');
+                    arrPrice = Tools.Object2String(row.Cells[idxcolPriceMultiple]).Split(',');
                     if (arrPrice.Length > 3)
                     {
                         string PriceMultiple = arrPrice[0];
@@ -108,7 +108,7 @@ namespace Fenvivia
                         recs.Add(new SymbolOrderQty(Tools.Object2String(row.Cells[idxcolSymbol]),
                                                     SymbolMarketManager.GetSymbolMarketByDesp(Tools.Object2String(row.Cells[idxcolOrderCreater])),
                                                     Tools.Object2<int>(row.Cells[idxcolSymbolQty]),
-                                                    string.IsNullOrEmpty(row.Cells[idxcolPriceMultiple].Value.ToString()) ? 1.0 : double.Parse(row.Cells[idxcolPriceMultiple].Value.ToString())));
+                                                    string.IsNullOrEmpty(Tools.Object2String(row.Cells[idxcolPriceMultiple])) ? 1.0 : double.Parse(row.Cells[idxcolPriceMultiple].Value.ToString())));
                     }
                 }
             }
