@@ -71,6 +71,7 @@ namespace Fenvivia
 
 		private void btnExport_Click( object sender, EventArgs e )
 		{
+			SaveCurrentSetting();
 			Tools.ExportMods( Mods_, Caption_ );
 		}
 
