@@ -2017,7 +2017,7 @@ namespace Fenvivia
             int num = 0;
             DateTime now = DateTime.Now;
             DateTime today = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
-            if ((((iYYYY < 2012) || (iMM < 0)) || (iMM > 12)) || ((iMaturityWeek < 0) || 
+            if ((((iYYYY < 2012) || (iMM < 1)) || (iMM > 12)) || ((iMaturityWeek < 0) || 
             (iMaturityWeek > 5)))
             {
                 num = 0;
