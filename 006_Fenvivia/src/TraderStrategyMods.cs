@@ -87,7 +87,10 @@ namespace Fenvivia
                 {
                     string[] subKeys = reg.GetSubKeyNames();
                     foreach (string subKey in subKeys)
-                        Add(TraderStrategy.Load(stragegiesRegKey, subKey));
+                    {
+                        try { Add(TraderStrategy.Load(stragegiesRegKey, subKey)); }
+                        catch { }
+                    }
                     reg.Close();
                 }
             }
