@@ -1846,9 +1846,9 @@ namespace Fenvivia {
                 }
                 row.Cells[e.ColumnIndex].ErrorText = errorText;
                 // When the order symbol starts with '#', the multiple is forced to "1" after
-                // validation. An empty string here would throw on the [0] index.
+                // validation. An empty symbol leaves the multiple as entered.
                 if (row.Cells[this.SymbolsPanel_.colOrderSymbolID.Index].Value != null 
-                    && row.Cells[this.SymbolsPanel_.colOrderSymbolID.Index].Value.ToString()[0] == '#') {
+                    && row.Cells[this.SymbolsPanel_.colOrderSymbolID.Index].Value.ToString().StartsWith("#", StringComparison.Ordinal)) {
                     row.Cells[e.ColumnIndex].Value = "1";
                 }
             } else if (e.ColumnIndex == this.colPriceStep.Index) {
