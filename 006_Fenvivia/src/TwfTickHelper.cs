@@ -33,15 +33,18 @@ namespace Fenvivia
             try
             {
 
-                // At most 100000 bytes are read, and the whole buffer is decoded, so a shorter
-                // file leaves trailing '\0' characters in the rule text.
+                // The buffer grows to the file size when needed, and only the bytes read are decoded.
                 byte[] BuffData = new byte[100000];
 
                 // 1.load rule file from disk
                 using (FileStream Fs = new System.IO.FileStream(Path.Combine(Application.StartupPath, RuleFileName), System.IO.FileMode.Open))
                 {
-                    Fs.Read(BuffData, 0, BuffData.Length);
-					string S = System.Text.Encoding.UTF8.GetString( BuffData );
+                    if (Fs.Length > BuffData.Length)
+                        BuffData = new byte[Fs.Length];
+                    int Len = 0, N;
+                    while (Len < BuffData.Length && (N = Fs.Read(BuffData, Len, BuffData.Length - Len)) > 0)
+                        Len += N;
+					string S = System.Text.Encoding.UTF8.GetString( BuffData, 0, Len );
                     TwfRuleSetting = S;
                     Fs.Close();
                 }
