@@ -53,14 +53,18 @@ namespace Fenvivia
             try
             {
 
-                // At most 100000 bytes are read. The whole buffer is decoded, so a shorter file
-                // leaves trailing '\0' characters after the rule text.
+                // The buffer grows to the file length when needed, and only the bytes read
+                // are decoded.
                 byte[] BuffData = new byte[100000];
                 // 1.load rule file from disk
                 using (FileStream Fs = new System.IO.FileStream(Path.Combine(Application.StartupPath, RuleFileName), System.IO.FileMode.Open))
                 {
-                    Fs.Read(BuffData, 0, BuffData.Length);
-                    S = System.Text.Encoding.UTF8.GetString(BuffData);
+                    if (Fs.Length > BuffData.Length)
+                        BuffData = new byte[Fs.Length];
+                    int ReadLen = 0, N;
+                    while (ReadLen < BuffData.Length && (N = Fs.Read(BuffData, ReadLen, BuffData.Length - ReadLen)) > 0)
+                        ReadLen += N;
+                    S = System.Text.Encoding.UTF8.GetString(BuffData, 0, ReadLen);
                     RuleSetting = S;
                     Fs.Close();
                 }
