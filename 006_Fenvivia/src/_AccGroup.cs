@@ -185,7 +185,7 @@ namespace Fenvivia
 		public void SetPersistentString(string value, BrokerOrderCreaters creaters)
 		{
 			this.Clear();
-			string[] strArray = value.Split(';');
+			string[] strArray = value.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			foreach (string accKey in strArray)
 			{
 				this.Add(this.CreateByAccKey(accKey, creaters));
