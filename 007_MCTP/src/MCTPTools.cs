@@ -129,6 +129,8 @@ namespace MCTP
             {
                 int tDateY = (nSymbol.DeliveryYYYYMM1 / 100) % 100;
                 int monthVar = nSymbol.DeliveryYYYYMM1 % 100;
+                if (monthVar <= 0 || monthVar > 12)
+                    return symbol;
 
                 return string.Format("{0}{1}{2:D2}", nSymbol.SymbolID, Enum.GetName(typeof(RFSymbolMonth), monthVar).ToString(), tDateY);
 
@@ -210,7 +212,7 @@ namespace MCTP
                 else
                 {
                     MCSymbolInfo2.SymbolName = values[2];
-                    double.TryParse(values[4], out MCSymbolInfo2.BigPointValue);
+                    if (values.Length > 4) { double.TryParse(values[4], out MCSymbolInfo2.BigPointValue); }
                     if (!DateTime.TryParse(values[3], out MCSymbolInfo2.SymbolExpiry)) break;
                     if (values.Length >= 6) { MCSymbolInfo2.SymbolRoot = values[5]; }
 
