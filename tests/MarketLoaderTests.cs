@@ -105,6 +105,12 @@ public class MarketLoaderTests
         foreach (string code in new[] { "TXFL" + D, "TXO18000X" + P, "TXFC" + D + "/E" + D, "TXFC" + D + "/MXFE" + D,
                                         "TXO18100/18000C" + D, "TXO18000C" + D + "-O" + D, "TXO18000C" + D + ":18100O" + D })
             Assert.Equal(code, TW.MarketLoader.GetTwFutSymbolIDFull(new BrokerSymbol(code)));
+        // A spread whose leg 2 has its own ID, read back from its save string.
+        string spread = "TXFC" + D + "/MXFE" + D;
+        Assert.Equal(spread, TW.MarketLoader.GetTwFutSymbolIDFull(new BrokerSymbol(new BrokerSymbol(spread).SymbolSaveStr)));
+        // A calendar option spread with two strikes keeps both.
+        string yy = (Y % 100).ToString("00");
+        Assert.Equal("TXO18000C" + D + "/18100E" + D, TW.MarketLoader.GetTwFutSymbolIDFull(new BrokerSymbol("TXO." + yy + "03 C 18000/" + yy + "05 C 18100")));
         Assert.Equal("TXO18000C" + D, TW.MarketLoader.GetTwFutSymbolID("TXO", BrokerSymbolKind.Call, Y * 100 + 3, 18000));
         Assert.Equal("X" + D, TW.MarketLoader.ToTwFutCode(Y * 100 + 12, BrokerSymbolKind.Put));
 

@@ -55,13 +55,26 @@ public class RollOverTests
         Assert.Equal(0, c_.On(() => inv.LeftQuantity + inv.BookingQuantity));
     }
 
+    [Fact]
+    public void RollOverThatCannotBeSent_FailsAndGivesTheBookedQuantityBack()
+    {
+        int qty;
+        string sent;
+        // The stock market builds no roll-over order.
+        InventoryData inv = RollOver(75, "TXF", OrderSide.Buy, 1, InventoryRollOverMethod.Spread, "轉倉失敗!", out qty, out sent,
+                                     Almedor.PELRATOR.TW.MarketLoader.TwStkAccMarket);
+        Assert.DoesNotContain("TXFL4/A5", sent);
+        Assert.Equal(qty, c_.On(() => inv.LeftQuantity));
+    }
+
     /// <summary>
     /// Trades count lots on the futures account, sets a month module (TXFL4, read as 203412, rolls to 203501; that day
     /// has passed) and the roll-over method for the symbol as 修改設定... saves them, lists the inventory the server
     /// reports and clicks the row's 立即轉倉至 (立即平倉) button; then waits for the row's status st. qty is the row's position
     /// before the roll-over, sent the order requests the server received for it.
     /// </summary>
-    InventoryData RollOver(int id, string apSymbol, OrderSide side, int count, InventoryRollOverMethod method, string st, out int qty, out string sent)
+    InventoryData RollOver(int id, string apSymbol, OrderSide side, int count, InventoryRollOverMethod method, string st, out int qty, out string sent,
+                           AccMarketDesp market = null)
     {
         Calls calls;
         APTrader t = c_.Trader(id, apSymbol, "F029000-0098765-", out calls);
@@ -82,7 +95,7 @@ public class RollOverTests
             form.RollOverSetting.Clear();
             // No forced roll-over at the set time: the row waits for its button.
             form.RollOverSetting.IsForceRollOver = false;
-            form.RollOverSetting.Add(acc, symbol.SymbolID, "RollOverTests", method, Almedor.PELRATOR.TW.MarketLoader.TwFutAccMarket);
+            form.RollOverSetting.Add(acc, symbol.SymbolID, "RollOverTests", method, market ?? Almedor.PELRATOR.TW.MarketLoader.TwFutAccMarket);
             form.InventoryTable.ClearAll();
             c_.Tc.QueryInventory();
             return 0;

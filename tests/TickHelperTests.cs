@@ -41,4 +41,13 @@ public class TickHelperTests
         Assert.Equal(17000.0, helper.CheckPrice(17000.4, "TWF", false));
         Assert.Equal(16998.0, helper.AddTick(17000, "TWF", -2));
     }
+
+    [Fact]
+    public void OptionPrice_MovesOneTickOnTheLadderOfItsPrice()
+    {
+        var symbol = new APTrader.Symbol();
+        Assert.Equal(201.0, symbol.CheckOptionTickPrice("2330", "200.000", OrderSide.Buy));
+        Assert.Equal(17.4, symbol.CheckOptionTickPrice("2330", "17.300", OrderSide.Buy), 6);
+        Assert.Equal(17.2, symbol.CheckOptionTickPrice("2330", "17.300", OrderSide.Sell), 6);
+    }
 }
