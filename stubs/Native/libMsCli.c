@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native MOM messaging client libMsCli.dll that 006_Fenvivia's MomApi/MomClient.cs
- * imports (cdecl; the callback table of MomClient.2.cs). Built as libMsCli.so, which Mono finds
+ * imports (cdecl; the callback table of MomClientTypes.cs). Built as libMsCli.so, which Mono finds
  * beside the assembly by its name probing. It talks to the stand-in bus msbus (msbus.c, frames in
  * msbus.h) over TCP; mesParam names it as "scheme://host:port", e.g. "mchk://127.0.0.1:41001".
  *
