@@ -58,7 +58,7 @@ namespace Fenvivia {
 		/// <summary>指定商品所屬訂牌之市場</summary>
 		public SymbolMarket SymbolMarket { get { return this.SymbolMarket_; } set { this.SymbolMarket_ = value; } }
 
-		/// <summary>是否已過交割月</summary>
+		/// <summary>是否有交割月(會到期的商品, 如期貨、選擇權); 市場依此分出期貨與現貨</summary>
 		public bool HasExpired {
 			get {
 				int mm = this.DeliveryYYYYMM_ % 100;
