@@ -42,10 +42,10 @@ namespace Sors
 
 		private unsafe AccRec FetchAccRec(ESorAccMkt imkt, sbyte* cstr_brkno, sbyte* cstr_ivac, sbyte* cstr_subac, sbyte* cstr_name, sbyte* cstr_cert)
 		{
-			string id = null;
-			string text = null;
-			string text2 = null;
-			string text3 = null;
+			string brokerNo = null;
+			string accNo = null;
+			string subNo = null;
+			string accName = null;
 			AccRec accRec = null;
 			AccMarket accMarket = default(AccMarket);
 			// A market bit is merged only when that market has been loaded; requested markets that
@@ -72,47 +72,47 @@ namespace Sors
 			}
 			if (cstr_brkno != null)
 			{
-				id = new string(cstr_brkno);
+				brokerNo = new string(cstr_brkno);
 			}
 			else
 			{
-				id = string.Empty;
+				brokerNo = string.Empty;
 			}
 			if (cstr_ivac != null)
 			{
-				text = new string(cstr_ivac);
+				accNo = new string(cstr_ivac);
 			}
 			else
 			{
-				text = string.Empty;
+				accNo = string.Empty;
 			}
 			if (cstr_subac != null)
 			{
-				text2 = new string(cstr_subac);
+				subNo = new string(cstr_subac);
 			}
 			else
 			{
-				text2 = string.Empty;
+				subNo = string.Empty;
 			}
 			if (cstr_name != null)
 			{
-				text3 = new string(cstr_name);
+				accName = new string(cstr_name);
 			}
 			else
 			{
-				text3 = string.Empty;
+				accName = string.Empty;
 			}
 			object[] array = new object[5];
 			array[0] = (int)accMarket;
-			array[1] = id;
-			array[2] = text;
-			array[3] = text2;
-			array[4] = text3;
+			array[1] = brokerNo;
+			array[2] = accNo;
+			array[3] = subNo;
+			array[4] = accName;
 			WriteLogMsg(MessageLevel.DebugMsg, string.Format("Acno[]: {0}-{1}-{2}-{3}-{4}", array));
-			accRec = AccRec.FetchAccRec(accMarket, id, text, text2, text3);
+			accRec = AccRec.FetchAccRec(accMarket, brokerNo, accNo, subNo, accName);
 			if (accRec != null)
 			{
-				accRec.AccName = text3;
+				accRec.AccName = accName;
 				accRec.AccMarket = accMarket;
 				accRec.BrokerConnection = this;
 				accRec.OrderCreaters = OrderCreaters.Creaters.CreateAccCreaters(accMarket);
@@ -161,18 +161,18 @@ namespace Sors
 
 		public SorsConnection(BrokerConnectionParam param, BaseTradingCenter tradingCenter, [MarshalAs(UnmanagedType.U1)] bool isServerAutoAcc) : base(param, tradingCenter)
 		{
-			bool flag = false;
+			bool initialized = false;
 			this.IsServerAutoAcc_ = isServerAutoAcc;
 			try
 			{
 				this.CtorInit();
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
 				// If CtorInit throws, the partly built connection is disposed before the exception
 				// propagates.
-				if (!flag)
+				if (!initialized)
 				{
 					((IDisposable)this).Dispose();
 				}
