@@ -174,7 +174,7 @@ namespace Sors
 				// propagates.
 				if (!initialized)
 				{
-					((IDisposable)this).Dispose();
+					this.Dispose();
 				}
 			}
 		}
@@ -192,15 +192,13 @@ namespace Sors
 		{
 			if (this.LogDetailFlag >= LogDetailFlag.All)
 			{
-				string str = new string(Module1.CSorTaskResult_OrigResult(taskResult));
-				WriteLogMsg(MessageLevel.LogMsg, str);
+				WriteLogMsg(MessageLevel.LogMsg, new string(Module1.CSorTaskResult_OrigResult(taskResult)));
 			}
 			if (this.QryAgent_ != null)
 			{
-				IntPtr value2 = *(IntPtr*)taskResult;
 				// The outstanding query count drops only when the agent reports the result as
 				// handled.
-				if (this.QryAgent_.ParseQueryResult(this, new SorTaskResult(value2)))
+				if (this.QryAgent_.ParseQueryResult(this, new SorTaskResult(*(IntPtr*)taskResult)))
 				{
 					this.AdjQueryingRequestsCount(-1);
 				}
