@@ -10,7 +10,7 @@ namespace Sors
 {
 	public partial class SorsConnection : BrokerConnection, IDisposable
 	{
-		private const BrokerResultCode RequestRejectedCode = (BrokerResultCode)4278190084L;
+		private const BrokerResultCode RequestRejectedCode = BrokerResultCode.NewOrderError;
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool ParseOrdReportQty(BrokerOrder border, sbyte* cstrLeavesQty, sbyte* cstrCumQty, sbyte* cstrCumAmt)
