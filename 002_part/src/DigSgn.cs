@@ -206,19 +206,19 @@ public class QueryAgent : SorApi.SorApiQryAgent
 
     public override bool ParseQueryResult(BrokerConnection conn, SorApi.SorTaskResult taskResult)
     {
-        string acckey = taskResult.WorkID;
+        string workID = taskResult.WorkID;
         // WorkID starts with the five-character prefix "qinv:" or "finv:", the myid values passed
         // to SendQueryInventoryStr, and the rest is the account key. A WorkID shorter than five
         // characters makes Substring throw.
-        string workID = acckey.Substring(0,5);
-        if (workID.CompareTo("qinv:")==0)
+        string prefix = workID.Substring(0,5);
+        if (prefix.CompareTo("qinv:")==0)
         {
-            TwfInvParser_.ParseInv(conn, taskResult, acckey.Substring(5));
+            TwfInvParser_.ParseInv(conn, taskResult, workID.Substring(5));
             return true;
         }
-        else if (workID.CompareTo("finv:") == 0)
+        else if (prefix.CompareTo("finv:") == 0)
         {
-            FrfInvParser_.ParseInv(conn, taskResult, acckey.Substring(5));
+            FrfInvParser_.ParseInv(conn, taskResult, workID.Substring(5));
             return true;
         }
         return false;
