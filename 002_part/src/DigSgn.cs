@@ -136,10 +136,9 @@ public class DigSgnCreater : DefaultDigSgnCreater
             return signature;
         }
 
-        string tmp = "{0},{1},{2},{3},{4}";
         // qtyDel 0 gives "Del,symbol,acc,orderno,amendkey". qtyDel 3 gives
         // "Chg:3,symbol,acc,orderno,amendkey".
-        string val = string.Format(tmp
+        string val = string.Format("{0},{1},{2},{3},{4}"
             , (qtyDel == 0 ? "Del" : "Chg:" + qtyDel.ToString()), border.BrokerSymbolKey, border.AccRec.AccKey, border.OrderNo, border.AmendOrderKey);
 
         //呼叫元件裡的PKCS方法來进行簽章
