@@ -290,8 +290,8 @@ namespace Fenvivia
 			{
 				string strLine = sr.ReadLine(); if (null == strLine) break;
 				PersistentSplitter splitter = new PersistentSplitter(strLine);
-				int apTraderID;
-				APOrderPersistentType pt = APOrder.RestoreAPOrder( splitter, out apTraderID);
+				int apOrderID;
+				APOrderPersistentType pt = APOrder.RestoreAPOrder( splitter, out apOrderID);
 				// Lines that fail to parse are skipped.
 				if (pt != APOrderPersistentType.RestoreError)
 				{
@@ -304,7 +304,7 @@ namespace Fenvivia
 					}
 					else
 					{
-						APOrder newOrder = APOrder.RestoreNewAPOrder( this, apTraderID, splitter);
+						APOrder newOrder = APOrder.RestoreNewAPOrder( this, apOrderID, splitter);
 						if ( null != newOrder)
 						{
 							switch( newOrder.APOrderType)
