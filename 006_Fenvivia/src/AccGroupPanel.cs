@@ -63,12 +63,12 @@ namespace Fenvivia
         if (accRec == null) continue;
 
         AccMarket accMkt = AccMarket.None;
-        AccMarketDesp ender;
-        foreach (var cc in colAccMarkets)
+        AccMarketDesp accMarketDesp;
+        foreach (var col in colAccMarkets)
         {
-          ender = cc.Tag as AccMarketDesp;
-          if (Tools.Object2<bool>(row.Cells[cc.Index]))
-            accMkt |= ender.AccMarket;
+          accMarketDesp = col.Tag as AccMarketDesp;
+          if (Tools.Object2<bool>(row.Cells[col.Index]))
+            accMkt |= accMarketDesp.AccMarket;
         }
         accMkt = accMkt & accRec.AccMarket;
         mod.Add(new AccQty(accRec, Tools.Object2<int>(row.Cells[this.colAccQtyMul.Index]), accMkt));
@@ -120,7 +120,7 @@ namespace Fenvivia
       {
         allrows[++i] = new DataGridViewRow();
 
-        var mod2 = accQty.OrderAccMarket;
+        var orderAccMarket = accQty.OrderAccMarket;
         int xLen = this.colAccMarkets.Length;
 
         // Cell order must match the columns: account, multiplier, then one flag per market column.
@@ -130,9 +130,9 @@ namespace Fenvivia
 
         for (int x = 0; x < xLen; x++)
         {
-          var mod1 = (colAccMarkets[x].Tag as AccMarketDesp).AccMarket;
+          var colAccMarket = (colAccMarkets[x].Tag as AccMarketDesp).AccMarket;
           // A market counts as checked only when all of its bits are set in the saved mask.
-          cellValues[x + 2] = ((mod2 & mod1) == mod1);
+          cellValues[x + 2] = ((orderAccMarket & colAccMarket) == colAccMarket);
         }
 
         allrows[i].CreateCells(this.dgvAccRecs, cellValues);
