@@ -107,7 +107,7 @@ public class QueryAgent : SorApi.SorApiQryAgent
 			// Tracks symbols already reported in this result, so AddInventory learns whether the
 			// symbol is new; a repeated symbol in later rows or tables is passed again with
 			// isinserted false.
-			SortedList<string, BrokerSymbol> BrokerSymbolList_ = new SortedList<string, BrokerSymbol>();
+			SortedList<string, BrokerSymbol> symbols = new SortedList<string, BrokerSymbol>();
 
 			uint tableslen = taskResult.TablesCount;
 			for (uint tableindex = 0; tableindex < tableslen; ++tableindex)
@@ -131,10 +131,10 @@ public class QueryAgent : SorApi.SorApiQryAgent
 
 					var isinserted = false;
 					BrokerSymbol symbol;
-					if (!BrokerSymbolList_.TryGetValue(symbid, out symbol))
+					if (!symbols.TryGetValue(symbid, out symbol))
 					{
 						symbol = new BrokerSymbol(symbid);
-						BrokerSymbolList_.Add(symbid, symbol);
+						symbols.Add(symbid, symbol);
 						isinserted = true;
 					}
 
