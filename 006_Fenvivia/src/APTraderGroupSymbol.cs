@@ -150,7 +150,7 @@ namespace Fenvivia
             double orderPrice = SOrder.Price_;
             OrderPType orderPType = SOrder.PType_;
 
-            string ss = string.Empty;
+            string logMsg = string.Empty;
 
             foreach (APTrader.Symbol smb in symbols)
             {
@@ -165,19 +165,19 @@ namespace Fenvivia
                 {
                     SOrder.PType_ = OrderPType.Limit;
 
-                    int r1 = Tools.OptionOverMaturityDay(smb.BrokerSymbol.DeliveryYYYYMM1 / 100, smb.BrokerSymbol.DeliveryYYYYMM1 % 100, Tools.OptionMaturityWeek(smb.BrokerSymbol.ToString()));
+                    int daysToMaturity = Tools.OptionOverMaturityDay(smb.BrokerSymbol.DeliveryYYYYMM1 / 100, smb.BrokerSymbol.DeliveryYYYYMM1 % 100, Tools.OptionMaturityWeek(smb.BrokerSymbol.ToString()));
 
-                    ss = string.Format("組合商品：{0}，價格倍數：{1}倍，支援停止限價商品讓價(外)：{2}，買進波動率：{3}%，賣出波動率：{4}%，無風險利率：{5}%，到期天數：{6}天", smb.BrokerSymbol, smb.PriceMultiple
-                        , smb.PriceStep, smb.BuyVolatility, smb.SellVolatility, smb.RiskFreeInterestRate, r1);
+                    logMsg = string.Format("組合商品：{0}，價格倍數：{1}倍，支援停止限價商品讓價(外)：{2}，買進波動率：{3}%，賣出波動率：{4}%，無風險利率：{5}%，到期天數：{6}天", smb.BrokerSymbol, smb.PriceMultiple
+                        , smb.PriceStep, smb.BuyVolatility, smb.SellVolatility, smb.RiskFreeInterestRate, daysToMaturity);
                 }
                 else
                 {
                     SOrder.PType_ = orderPType;
 
-                    ss = string.Format("組合商品：{0}，價格倍數：{1}倍，支援停止限價商品讓價(外)：{2}", smb.BrokerSymbol, smb.PriceMultiple, smb.PriceStep);
+                    logMsg = string.Format("組合商品：{0}，價格倍數：{1}倍，支援停止限價商品讓價(外)：{2}", smb.BrokerSymbol, smb.PriceMultiple, smb.PriceStep);
                 }
 
-                ((apOrder.Owner as APTrader).TradingCenter).WriteLogMsg(MessageLevel.Information, ss);
+                ((apOrder.Owner as APTrader).TradingCenter).WriteLogMsg(MessageLevel.Information, logMsg);
 
                 int iPriceStep = 0;
                 // Compared by reference, so the exit step is used only when the list passed is the
