@@ -645,7 +645,7 @@ namespace Fenvivia
                 sb.Append(this.OrigOrder_.Price_);
                 sb.Append(this.OrigOrder_.Quantity_);
                 sb.Append((int)this.OrigOrder_.EType_);
-                sb.Append((int)this.OrigOrder_.FromEntryAPOrderID_);
+                sb.Append(this.OrigOrder_.FromEntryAPOrderID_);
                 // isEntryTypeBySrc is written here and again in the state block below, and the
                 // restore reads both copies.
                 sb.Append(this.isEntryTypeBySrc_.ToString());
