@@ -229,8 +229,7 @@ namespace Sors
 		{
 			// Every connection gets the automatic-account setting fixed when this creator was
 			// built; it cannot differ per connection.
-			SorsConnection conn = new SorsConnection(param, tradingCenter, IsServerAutoAcc_);
-			return conn;
+			return new SorsConnection(param, tradingCenter, IsServerAutoAcc_);
 		}
 	}
 }
