@@ -41,8 +41,7 @@ namespace Sors
         {
             // A buy keeps a positive quantity and a sell becomes negative.
             int qtyChg = (StrOrigBS == "B") ? (int)qty : -(int)qty;
-            BrokerOrder ord = new BOrderCnf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
-            return ord;
+            return new BOrderCnf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
         }
 
         /// <summary>
