@@ -85,8 +85,7 @@ namespace Sors
         {
             int qtyChg = (StrOrigBS == "B") ? (int)qty : -(int)qty;
             // Market flags are passed as 0 for the new order.
-            BrokerOrder ord = new BOrderFrf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType, 0);
-            return ord;
+            return new BOrderFrf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType, 0);
         }
 
         public override unsafe string SendNewOrder(TSorClient* sorcli)
