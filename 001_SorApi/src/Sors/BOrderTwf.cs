@@ -82,8 +82,7 @@ namespace Sors
             // The quantity is signed from the original side, so a buy of 3 gives +3 and a sell
             // gives -3.
             int qtyChg = (StrOrigBS == "B") ? (int)qty : -(int)qty;
-            BrokerOrder ord = new BOrderTwf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
-            return ord;
+            return new BOrderTwf(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
         }
 
         public override unsafe string SendNewOrder(TSorClient* sorcli)
