@@ -37,8 +37,7 @@ namespace Sors
         {
             // Sell orders carry a negative quantity, e.g. a sell of 5 becomes -5.
             int qtyChg = (StrOrigBS == "B") ? (int)qty : -(int)qty;
-            BrokerOrder ord = new BOrderTws(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
-            return ord;
+            return new BOrderTws(BrokerOrderOwner, AccRec, Symbol, ptype, newPri, qtyChg, OrigEType);
         }
 
         /// <summary>
