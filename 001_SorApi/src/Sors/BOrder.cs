@@ -71,8 +71,7 @@ namespace Sors
         {
             if (string.IsNullOrEmpty(digsgn))
             {
-                string errmsg = string.Format("簽章失敗,無法{0}: {1}", cmdStr, AccRec.DigSgnCreater.LastErr);
-                return errmsg;
+                return string.Format("簽章失敗,無法{0}: {1}", cmdStr, AccRec.DigSgnCreater.LastErr);
             }
 
             // Line breaks and spaces are stripped before copying, so a wrapped signature text is
