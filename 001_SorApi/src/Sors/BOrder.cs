@@ -13,8 +13,8 @@ namespace Sors
         protected string StrPrice2_ = null;
 
         /// <summary>
-        /// NewReqSeqNo_ is never set in these files, while LastReqSeqNo_ is updated by
-        /// CheckSendRequest.
+        /// NewReqSeqNo_ is the request number of the new-order request, set when the order is
+        /// sent; LastReqSeqNo_ is updated by CheckSendRequest.
         /// </summary>
         public uint NewReqSeqNo { get { return this.NewReqSeqNo_; } }
         protected UInt32 NewReqSeqNo_ = 0;
