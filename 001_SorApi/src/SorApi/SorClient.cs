@@ -273,8 +273,7 @@ namespace SorApi
             {
                 // The native value is cast without a range check, so a number outside
                 // SorClientState is returned unchanged.
-                SorClientState x = (SorClientState)Module1.CSorClient_State((CSorClient*)Aux_);
-                return (x);
+                return (SorClientState)Module1.CSorClient_State((CSorClient*)Aux_);
             }
         }
 
@@ -285,8 +284,7 @@ namespace SorApi
         {
             get
             {
-                bool x = Module1.CSorClient_IsSessionConnected((CSorClient*)Aux_);
-                return (x);
+                return Module1.CSorClient_IsSessionConnected((CSorClient*)Aux_);
             }
         }
 
