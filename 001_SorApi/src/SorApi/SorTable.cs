@@ -16,8 +16,7 @@ namespace SorApi
         /// </summary>
         public override string ToString()
         {
-            string strProp = Properties.DisplayText;
-            return strProp;
+            return Properties.DisplayText;
 
         }
 
