@@ -288,15 +288,13 @@ namespace Fenvivia
 
         private string GetFileName(string path)
         {
-            string res = string.Format("{0}/{1}.txt", path, AccRec_.AccKey);
-            return res;
+            return string.Format("{0}/{1}.txt", path, AccRec_.AccKey);
         }
         private string GetFileName(string path, int tdayYYYYMMDD)
         {
             // Splits yyyymmdd into a folder per year, month and day, e.g.
             // path/2024/03/15/AccKey.txt.
-            string res = string.Format("{0}/{1:D4}/{2:D2}/{3:D2}/{4}.txt", path, tdayYYYYMMDD / 10000, tdayYYYYMMDD / 100 % 100, tdayYYYYMMDD % 100, AccRec_.AccKey);
-            return res;
+            return string.Format("{0}/{1:D4}/{2:D2}/{3:D2}/{4}.txt", path, tdayYYYYMMDD / 10000, tdayYYYYMMDD / 100 % 100, tdayYYYYMMDD % 100, AccRec_.AccKey);
         }
 
         /// <summary>
