@@ -45,7 +45,7 @@ namespace Sors
 				int qty, OrderEType etype, out CreateBrokerOrderResult result)
 			{
 				// An account whose market is not served by this creator is rejected with
-				// InvalidAccMarket and a null order, never an exception.
+				// AccMarketError and a null order, never an exception.
 				if (this.SymbolMarket.HasAccMarket(accRec.AccMarket))
 				{
 					result = CreateBrokerOrderResult.Success;
