@@ -156,7 +156,7 @@ namespace Sors
 			}
 		}
 
-		//==== callbacks of the client (on its reader thread) ====
+		//==== callbacks of the client (run on the owner thread through InvokeToOwner) ====
 		private unsafe bool IsCurrentClient(CSorClient* sender)
 		{
 			return (TSorClient*)sender == this.SorClient_;
