@@ -338,9 +338,9 @@ namespace Almedor.PELRATOR.TW
                         goto case 7;
                     }
 
-                    // Only a 10-character value without '/' at index 7 reaches this point, and it
-                    // is read as a single option: 3-char ID, 5-digit strike, month letter, year
-                    // digit.
+                    // A 10-character value without '/' at index 7 reaches this point, and so do the
+                    // values cases 13 and 18 send here (when their index 7 is not '/'). Leg 1 is
+                    // read as an option: 3-char ID, 5-digit strike, month letter, year digit.
                     setOptMonth(value[8], out iMM, out e.Kind_);
                     YY = value[9];
                     double.TryParse(value.Substring(3, 5), out e.StrikePrice_);
@@ -378,8 +378,9 @@ namespace Almedor.PELRATOR.TW
                     double.TryParse(value.Substring(3, 5), out e.StrikePrice2_);
                     goto case 10;
                 case 16: // 3CFM1/FPM2, 3CM1/5CM1
-                    // Two strikes share one month code and year here, so both legs get the same
-                    // delivery month and kind.
+                    // In the value[8] == '/' form two strikes share one month code and year, so both
+                    // legs get the same delivery month and kind; the value[10] == '/' form reads
+                    // each leg's own month code and year.
                     if (value[8] == '/') { // 3CFM1/FPM2
                         e.Side2_ = BrokerSymbolSide2.SideIsLeg2;
                         setOptMonth(value[14], out iMM, out e.Kind_);
@@ -468,8 +469,9 @@ namespace Almedor.PELRATOR.TW
         }
         /// <summary>
         /// Each section runs only for its flag bit, and the null checks make a repeated call with
-        /// the same flags leave existing markets alone. Inventory kinds and EMethod creators have
-        /// no such check, so a repeated call adds them again.
+        /// the same flags leave existing markets alone. Inventory kinds and EMethod creators are not
+        /// added twice either: AddInvKindItem skips a kind already present and AddEMethodCreater
+        /// ignores a name already registered.
         /// </summary>
         void Initialize(MarketSupport mktSupport)
         {
