@@ -768,7 +768,7 @@ namespace Fenvivia
                 {
                     kvp.Value.TempAPOrders.Clear();
 
-                    bool zaddtolist = false;
+                    bool hasOrdersToCancel = false;
                     foreach (KeyValuePair<int, APOrder> kvpapo in kvp.Value.APOrderList_)
                     {
                         switch (kvpapo.Value.OrderStatus)
@@ -781,39 +781,39 @@ namespace Fenvivia
                         }
                         _listcount += 1;
                         kvp.Value.TempAPOrders.Add(kvpapo.Value);
-                        zaddtolist = true;
+                        hasOrdersToCancel = true;
                         _listMsg.Append(String.Format("[{0}:{1}]", kvp.Value.APTraderID, kvpapo.Value.APOrderID));
                     }
                     foreach (KeyValuePair<int, APOrder> kvpapo in kvp.Value.DisabledAPOrders_)
                     {
                         _listcount += 1;
                         kvp.Value.TempAPOrders.Add(kvpapo.Value);
-                        zaddtolist = true;
+                        hasOrdersToCancel = true;
                         _listMsg.Append(String.Format("[{0}:{1}]", kvp.Value.APTraderID, kvpapo.Value.APOrderID));
                     }
                     foreach (KeyValuePair<int, APOrder> kvpapo in kvp.Value.HoldingAPOrders_)
                     {
                         _listcount += 1;
                         kvp.Value.TempAPOrders.Add(kvpapo.Value);
-                        zaddtolist = true;
+                        hasOrdersToCancel = true;
                         _listMsg.Append(String.Format("[{0}:{1}]", kvp.Value.APTraderID, kvpapo.Value.APOrderID));
                     }
-                    if (zaddtolist) traderlist.Add(kvp.Value);
+                    if (hasOrdersToCancel) traderlist.Add(kvp.Value);
                 }
                 WriteLogMsg(MessageLevel.Information, String.Format("未完成的委託：{0}筆", _listcount));
-                bool procIsStop = true; //流程是否終止，預設不終止
-                if (isShowDlg) procIsStop = checkOrdersDlg_.ExcuteCancel(_listcount); //開啟刪單確認視窗
-                if (procIsStop)
+                bool cancelOrders = true; //是否取消未完成的委託，預設取消
+                if (isShowDlg) cancelOrders = checkOrdersDlg_.ExcuteCancel(_listcount); //開啟刪單確認視窗
+                if (cancelOrders)
                 {
-                    foreach (APTrader zt in traderlist)
+                    foreach (APTrader trader in traderlist)
                     {
-                        foreach (APOrder zo in zt.TempAPOrders)
+                        foreach (APOrder apOrder in trader.TempAPOrders)
                         {
-                            if ((strMarket == "國內" && (zt.SymbolMarket.ToString() == "台灣期貨" || zt.SymbolMarket.ToString() == "台灣證券")) ||
-                                (strMarket == "國外" && zt.SymbolMarket.ToString() != "台灣期貨" && zt.SymbolMarket.ToString() != "台灣證券") ||
+                            if ((strMarket == "國內" && (trader.SymbolMarket.ToString() == "台灣期貨" || trader.SymbolMarket.ToString() == "台灣證券")) ||
+                                (strMarket == "國外" && trader.SymbolMarket.ToString() != "台灣期貨" && trader.SymbolMarket.ToString() != "台灣證券") ||
                                 strMarket == "All")
                             {
-                                if (!zt.RemoveDisabledOrder(zo.APOrderID)) zo.InternalSendCancel();
+                                if (!trader.RemoveDisabledOrder(apOrder.APOrderID)) apOrder.InternalSendCancel();
                             }
                         }
                     }
@@ -1219,12 +1219,12 @@ namespace Fenvivia
 
             if (trader.BuyVolatility != 100 || trader.SellVolatility > 0 || trader.RiskFreeInterestRate != 2)
             {
-                BrokerSymbol broker = new BrokerSymbol(trader.SymbolKey_);
+                BrokerSymbol bsymb = new BrokerSymbol(trader.SymbolKey_);
                 string symbolkey = trader.SymbolKey_;
                 Tools.ParseWeekOptionContract(ref symbolkey);
-                int op = (Tools.OptionOverMaturityDay(broker.DeliveryYYYYMM1 / 100, broker.DeliveryYYYYMM1 % 100, Tools.OptionMaturityWeek(symbolkey)));
+                int daysToMaturity = (Tools.OptionOverMaturityDay(bsymb.DeliveryYYYYMM1 / 100, bsymb.DeliveryYYYYMM1 % 100, Tools.OptionMaturityWeek(symbolkey)));
                 msg = PlaceOrderNotifyMessage(trader, apOrderID, ref SOrder) 
-                            + string.Format("(價格倍數：{0} 倍，支援停止限價商品讓價(外)：{1})，買進波動率：{2}%，賣出波動率：{3}%，無風險利率：{4}%，到期天數：{5}天 ", trader.PriceMultiple, trader.PriceStep, trader.BuyVolatility, trader.SellVolatility, trader.RiskFreeInterestRate, op);
+                            + string.Format("(價格倍數：{0} 倍，支援停止限價商品讓價(外)：{1})，買進波動率：{2}%，賣出波動率：{3}%，無風險利率：{4}%，到期天數：{5}天 ", trader.PriceMultiple, trader.PriceStep, trader.BuyVolatility, trader.SellVolatility, trader.RiskFreeInterestRate, daysToMaturity);
             }
             else {
                 msg = PlaceOrderNotifyMessage(trader, apOrderID, ref SOrder) + string.Format("(價格倍數：{0} 倍，支援停止限價商品讓價(外)：{1})", trader.PriceMultiple, trader.PriceStep); }
