@@ -939,7 +939,7 @@ namespace Fenvivia
             {
                 foreach (BrokerOrder item in apOrder.BrokerOrders)
                 {
-                    if ((int)CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Detail))
+                    if (CommonSettings.LogDetailFlag >= LogDetailFlag.Detail)
                     {
                         WriteLogMsg(MessageLevel.Information, String.Format("[{0}:{1}]border({2}) isWorkingOrder：{3} | OrderStaus：{4}_submitted",
                                                                                         apOrder.Owner.APTraderID,
@@ -956,7 +956,7 @@ namespace Fenvivia
             else
             {
                 //其他未正確紀錄左單的狀態,還是以 thisFilled 的方式 
-                if ((int)CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Detail))
+                if (CommonSettings.LogDetailFlag >= LogDetailFlag.Detail)
                 {
                     WriteLogMsg(MessageLevel.Information, String.Format("[{0}:{1}]border({2}) isWorkingOrder：{3} | OrderStaus：{4}",
                                                                                     apOrder.Owner.APTraderID, 
@@ -1316,8 +1316,7 @@ namespace Fenvivia
             {
                 msgReject = null;
                 
-                string _msg = SOrderLogMessage(ref SOrder) + "Add Disabled Order 接受委託,但不送單!";
-                apOrder.SetOrderMessage(this.CommonSettings_.IsNotifySubmitted ? MessageLevel.DataInvalid : MessageLevel.Information, _msg);
+                apOrder.SetOrderMessage(this.CommonSettings_.IsNotifySubmitted ? MessageLevel.DataInvalid : MessageLevel.Information, SOrderLogMessage(ref SOrder) + "Add Disabled Order 接受委託,但不送單!");
 
                 #region 下單訊息
                 if (CommonSettings_.IsSendAppMsg) SendAppMsg(trader, apOrder, null); //APP通知
@@ -1618,7 +1617,7 @@ namespace Fenvivia
         #region 下單訊息
         private void appMsgSender_MsgNoticeEvent(string notice)
         {
-            if ((int)this.CommonSettings.LogDetailFlag >= (int)(LogDetailFlag.Detail)) this.WriteLogMsg(MessageLevel.Information, notice);
+            if (this.CommonSettings.LogDetailFlag >= LogDetailFlag.Detail) this.WriteLogMsg(MessageLevel.Information, notice);
 
         }
         #endregion
@@ -1907,8 +1906,7 @@ namespace Fenvivia
                     if (sKeyValuepair.Value.SymbolKey.Contains("%"))
                     {
                         EMethodCreater.CheckSymbolKey(ref symbolName, InventoryForm_.DeliveryMonthMods, InventoryForm_.RollOverSetting.ForceRollOverHHMM);
-                        BrokerSymbol bssSymbol = new BrokerSymbol(symbolName);
-                        symbolName = bssSymbol.SymbolKey;
+                        symbolName = new BrokerSymbol(symbolName).SymbolKey;
                     }
                     if (!ts.StrategyName.Contains("大眾版預設交易模組"))
                     {
@@ -1924,8 +1922,7 @@ namespace Fenvivia
                         }
                     }
                     WriteLogMsg(MessageLevel.Information, String.Format("策略模組:{0}, 主圖商品:{1},下單商品:{2}", ts.StrategyName, sKeyValuepair.Key, symbolName));
-                    string apSymbol = sKeyValuepair.Key;
-                    AddApSymbolToSymbolKeyMap(apSymbol, symbolName);
+                    AddApSymbolToSymbolKeyMap(sKeyValuepair.Key, symbolName);
                 }
             }
         }
