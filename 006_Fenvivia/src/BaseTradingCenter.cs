@@ -1821,7 +1821,7 @@ namespace Fenvivia
             if (strategy != null)
             {
                 WriteLogMsg(MessageLevel.Information, string.Format("[{0}]委託模組=【{1}】", apTraderID, strategy.StrategyName.ToString()));
-                WriteLogMsg(MessageLevel.Information, string.Format("[{0}]自動拆單=【{1}】/口數=【{2}】；成交回報=以【{3}】回報；組合單回報=【{4}】；選擇權加強功能=【{5}】", apTraderID, strategy.IsQtySplit, strategy.QtySplit, strategy.IsFilledReportMatchPrice ? "成交價" : "委託價", (int)strategy.GroupOrderType == 0 ? "完全成交" : "部分成交", strategy.OPMasterEnable == true ? "啟用" : "停用"));
+                WriteLogMsg(MessageLevel.Information, string.Format("[{0}]自動拆單=【{1}】/口數=【{2}】；成交回報=以【{3}】回報；組合單回報=【{4}】；選擇權加強功能=【{5}】", apTraderID, strategy.IsQtySplit, strategy.QtySplit, strategy.IsFilledReportMatchPrice ? "成交價" : "委託價", strategy.GroupOrderType == GroupOrderType.Exact ? "完全成交" : "部分成交", strategy.OPMasterEnable == true ? "啟用" : "停用"));
                 WriteLogMsg(MessageLevel.Information, string.Format("[{0}]限價單：【{1}】", apTraderID, strategy.IsLimitPriceDisabled ? "不預掛單" : "依訊號正常掛單"));
                 WriteLogMsg(MessageLevel.Information, string.Format("[{0}]停止單：【{1}】", apTraderID, strategy.IsStopOrderDisabled ? "不預掛單" : "依訊號正常掛單"));
                 StringBuilder sb = new StringBuilder();
