@@ -207,15 +207,15 @@ namespace Fenvivia {
             if (string.IsNullOrEmpty(usrdef)) return -1;
             int sp = usrdef.IndexOf('.');
             if (sp <= 0) return -1;
-            int yymm;
-            int.TryParse(usrdef.Substring(0, sp), out yymm); if (yymm < 100) {
+            int dayOrYYYYMMDD;
+            int.TryParse(usrdef.Substring(0, sp), out dayOrYYYYMMDD); if (dayOrYYYYMMDD < 100) {
                 DateTime now = DateTime.Today;
                 int tday = Fenvivia.Tools.GetDateYYYYMMDD(now);
-                if ((tday % 100) < yymm) tday = Fenvivia.Tools.GetDateYYYYMMDD(now.AddMonths(-1));
-                tday = tday - (tday % 100) + yymm;
+                if ((tday % 100) < dayOrYYYYMMDD) tday = Fenvivia.Tools.GetDateYYYYMMDD(now.AddMonths(-1));
+                tday = tday - (tday % 100) + dayOrYYYYMMDD;
                 return tday;
             }
-            return yymm;
+            return dayOrYYYYMMDD;
         }
         #endregion
         //==========================================================
