@@ -300,8 +300,7 @@ namespace Fenvivia {
 
         /// <summary>檢查查送單的回報結果</summary>
         private void CheckResultCode(BrokerResultType resultType) {
-            BrokerResultCode resultCode = this.ResultCode_;
-            switch (resultCode) {
+            switch (this.ResultCode_) {
                 case BrokerResultCode.Success: return;
                 case BrokerResultCode.UnknowResult:
                     //.. 在還沒有確認的情況下，要轉成 UnknowNew ..
@@ -993,7 +992,7 @@ namespace Fenvivia {
             double.TryParse(ps.FetchStr(), out this.FilledAmount_);
             this.OrderNo_ = ps.FetchStr();
             this.AmendOrderKey_ = ps.FetchStr();
-            this.ResultCode_ = (BrokerResultCode)((long)(ps.FetchInt(0)));
+            this.ResultCode_ = (BrokerResultCode)ps.FetchInt(0);
             this.StrResultCode_ = ps.FetchStr();
             int.TryParse(ps.FetchStr(), out this.OrigBookingQuantity_);
             this.CancelState_ = (BrokerCancelState)ps.FetchInt(0);
