@@ -49,7 +49,7 @@ namespace Fenvivia {
 			}
 		}
 
-		/// <summary>履約價小數點偏移. 200.10的mul=1則是200.1, 2則為200.10, 3則為200.100</summary>
+		/// <summary>履約價乘數. mul大於1時, IntStrikePrice 為 履約價*mul 取整數, 例如850.10的mul=100則為85010; mul為0或1則不相乘</summary>
 		public int StrikePriceMul { get { return this.StrikePriceMul_; } set { this.StrikePriceMul_ = value; } }
 
 		/// <summary>交易所代號</summary>
@@ -163,7 +163,7 @@ namespace Fenvivia {
 
 		/// <summary>指定履約價與小數點偏移(偏移值: F.3=FixPoint.Decimal3 ; F.2=FixPoint.Decimal2 ; F.5=FixPoint.Decimal5)</summary>
 		/// <param name="strikePrice">履約價</param>
-		/// <param name="mul">相乘的小數點偏移 : 200.10的mul=1則是200.1, 2則為200.10, 3則為200.100</param>
+		/// <param name="mul">履約價乘數 : mul大於1時, IntStrikePrice 為 履約價*mul 取整數, 例如850.10的mul=100則為85010; mul為0或1則不相乘</param>
 		public bool SetStrikePrice1(double strikePrice, int mul) {
 			switch (this.Kind_) {
 				case BrokerSymbolKind.Call:
@@ -178,7 +178,7 @@ namespace Fenvivia {
 		}
 		/// <summary>指定履約價與小數點偏移(偏移值: F.3=FixPoint.Decimal3 ; F.2=FixPoint.Decimal2 ; F.5=FixPoint.Decimal5)</summary>
 		/// <param name="strikePrice">履約價</param>
-		/// <param name="mul">相乘的小數點偏移 : 200.10的mul=1則是200.1, 2則為200.10, 3則為200.100</param>
+		/// <param name="mul">履約價乘數 : mul大於1時, IntStrikePrice 為 履約價*mul 取整數, 例如850.10的mul=100則為85010; mul為0或1則不相乘</param>
 		public bool SetStrikePrice2(double strikePrice, int mul) {
 			switch (this.Kind2_) {
 				case BrokerSymbolKind.Call:
@@ -247,8 +247,8 @@ namespace Fenvivia {
 		/// <para>設定: 可接受的格式有:</para>
 		/// <para>商品代碼[.到期日[ {C/P} 履約價[*偏移倍數]]][:/-商品代碼.到期日[ {C/P} 履約價[*偏移倍數]]][.交易所代碼]</para>
 		/// <para>範例一: 小麥期貨 SIDE 201409       : C.201409       </para>
-		/// <para>範例二: 小麥期貨 SIDE 201409 C 850 : C.201404 C 850 </para>
-		/// <para>範例三: 小麥期貨 SIDE 201409 C 850.10 * 100 : C.201404 C 850.10 * 100 </para>
+		/// <para>範例二: 小麥期貨 SIDE 201409 C 850 : C.201409 C 850 </para>
+		/// <para>範例三: 小麥期貨 SIDE 201409 C 850.10 * 100 : C.201409 C 850.10 * 100 </para>
 		/// <para>範例四: 301C4中粉400CF3500只能 人工 建立 SymbolSaveStr="WHEAT901C4:WHEAT903C3500" 或 SymbolSaveStr="WHEAT去除空白901C4:指定給我商品代碼WHEAT去除空白903C3500.901" </para>
 		/// </summary>
 		public string SymbolSaveStr {
