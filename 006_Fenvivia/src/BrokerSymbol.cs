@@ -441,9 +441,9 @@ namespace Fenvivia {
 
 		#region IComparable
 		public int CompareTo(object obj) {
-			BrokerSymbol synb = obj as BrokerSymbol;
-			if (synb != null)
-				return this.CompareTo(synb);
+			BrokerSymbol bsymb = obj as BrokerSymbol;
+			if (bsymb != null)
+				return this.CompareTo(bsymb);
 			// Any object that is not a BrokerSymbol, including null, compares as less.
 			return -1;
 		}
