@@ -112,15 +112,15 @@ namespace Fenvivia
         /// 依換日日期給出下次使用的月份。
         /// 目前只根據換月日判斷, 不再根據 startTDayYYYYMMDD ~ endTDayYYYYMMDD
         /// </summary>
-        /// <param name="inventoryDeliveryYYYYMMDD">輸入目前的換月日</param>
-        public bool GetRollOverDeliveryMonthByDate(int inventoryDeliveryYYYYMMDD, out InventoryDeliveryMonthRec mthRec)
+        /// <param name="rollOverYYYYMMDD">輸入目前的換月日</param>
+        public bool GetRollOverDeliveryMonthByDate(int rollOverYYYYMMDD, out InventoryDeliveryMonthRec mthRec)
         {
             int cnt = this.Recs_.Count;
             if (cnt > 0) {
                 int idx = 0;
                 foreach (InventoryDeliveryMonthRec rec in this.Recs_) {
                     // Only the rollover date is compared; NewStartYYYYMMDD_ is ignored here.
-                    if (rec.RollOverYYYYMMDD_ == inventoryDeliveryYYYYMMDD) {
+                    if (rec.RollOverYYYYMMDD_ == rollOverYYYYMMDD) {
                         mthRec = this.Recs_[idx];
                         return true;
                     }
