@@ -176,8 +176,7 @@ namespace Fenvivia
         public InventoryDeliveryMonthMods(InventoryDeliveryMonthMods src) : base(src) { }
         public override object Clone()
         {
-            InventoryDeliveryMonthMods res = new InventoryDeliveryMonthMods(this);
-            return res;
+            return new InventoryDeliveryMonthMods(this);
         }
         public bool Add(string modName, InventoryDeliveryMonthMod mod)
         {
