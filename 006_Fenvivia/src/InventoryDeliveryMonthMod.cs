@@ -193,7 +193,7 @@ namespace Fenvivia
     public struct InventoryDeliveryMonthRec : IComparable<InventoryDeliveryMonthRec>, IComparable
     {
         /// <summary>
-        /// 交割月 rollover by time. if 0, by date.
+        /// 交割月 rollover by date: if non-zero, the month switches on this date. If 0, by time: RollOverYYYYMMDD_ plus the roll-over time.
         /// </summary>
         public int NewStartYYYYMMDD_;
         /// <summary>
@@ -205,7 +205,7 @@ namespace Fenvivia
 
         #region IComparable<InventoryDeliveryMonthRec> 成員
         /// <summary>
-        /// 比的是交割月與交割日 Date field first.
+        /// 先比交割月, 再比換月日(RollOverYYYYMMDD_), 最後比起始日(NewStartYYYYMMDD_).
         /// </summary>
         public int CompareTo(InventoryDeliveryMonthRec other)
         {
