@@ -121,7 +121,7 @@ namespace Fenvivia
             cbReconn.Checked = connectionParams.NeedReconn;
             // edReconnInterval accepts 0 to 120. A stored interval outside that range makes this
             // assignment throw before the dialog opens.
-            edReconnInterval.Value = (decimal)connectionParams.ReconnInterval;
+            edReconnInterval.Value = connectionParams.ReconnInterval;
             edApiLogPath.Text = connectionParams.TestLogPath;
             // 顯示預設帳號
             DefAccount = connectionParams.DefAccount;
@@ -218,7 +218,7 @@ namespace Fenvivia
             BrokerConnectionParams connectionParams = BrokerConnectionParams.Load(commonRegKey);
             // 顯示設定資料
             cbReconn.Checked = connectionParams.NeedReconn;
-            edReconnInterval.Value = (decimal)connectionParams.ReconnInterval;
+            edReconnInterval.Value = connectionParams.ReconnInterval;
             edApiLogPath.Text = connectionParams.TestLogPath;
             // 顯示預設帳號
             DefAccount = connectionParams.DefAccount;
@@ -300,7 +300,7 @@ namespace Fenvivia
             BrokerConnectionParams connectionParams = BrokerConnectionParams.Load(commonRegKey);
             // 顯示設定資料
             cbReconn.Checked = connectionParams.NeedReconn;
-            edReconnInterval.Value = (decimal)connectionParams.ReconnInterval;
+            edReconnInterval.Value = connectionParams.ReconnInterval;
             edApiLogPath.Text = connectionParams.TestLogPath;
             // 顯示預設帳號
             DefAccount = connectionParams.DefAccount;
@@ -385,7 +385,7 @@ namespace Fenvivia
             BrokerConnectionParams connectionParams = BrokerConnectionParams.Load(commonRegKey);
             // 顯示設定資料
             cbReconn.Checked = connectionParams.NeedReconn;
-            edReconnInterval.Value = (decimal)connectionParams.ReconnInterval;
+            edReconnInterval.Value = connectionParams.ReconnInterval;
             edApiLogPath.Text = connectionParams.TestLogPath;
             // 顯示預設帳號
             DefAccount = connectionParams.DefAccount;
@@ -470,7 +470,7 @@ namespace Fenvivia
             BrokerConnectionParams connectionParams = BrokerConnectionParams.Load(commonRegKey);
             // 顯示設定資料
             cbReconn.Checked = connectionParams.NeedReconn;
-            edReconnInterval.Value = (decimal)connectionParams.ReconnInterval;
+            edReconnInterval.Value = connectionParams.ReconnInterval;
             edApiLogPath.Text = connectionParams.TestLogPath;
             // 顯示預設帳號
             DefAccount = connectionParams.DefAccount;
@@ -551,7 +551,7 @@ namespace Fenvivia
             BrokerConnectionParams connectionParams = BrokerConnectionParams.Load(commonRegKey);
             // 顯示設定資料
             cbReconn.Checked = connectionParams.NeedReconn;
-            edReconnInterval.Value = (decimal)connectionParams.ReconnInterval;
+            edReconnInterval.Value = connectionParams.ReconnInterval;
             edApiLogPath.Text = connectionParams.TestLogPath;
             // 顯示預設帳號
             DefAccount = connectionParams.DefAccount;
