@@ -637,15 +637,15 @@ namespace Fenvivia
                         // to a name with the current account in its place and keeps the template's
                         // data as a string. With account A123, "MarketA/預設帳號" yields
                         // "MarketA/A123".
-                        string marketType = t.Replace("預設帳號", this.lbAccount.Text);  //將預設帳號的字串，轉為目前要設定的預設帳號字串(值lbAccount Text)
+                        string accountValueName = t.Replace("預設帳號", this.lbAccount.Text);  //將預設帳號的字串，轉為目前要設定的預設帳號字串(值lbAccount Text)
                         // A name that already exists for this account is left untouched. Earlier
                         // per-account settings are never overwritten; only missing ones are added.
-                        if (!tempValueList.Contains(marketType)) //若tempValueList中不存在此市場的字串(市場/帳號)
+                        if (!tempValueList.Contains(accountValueName)) //若tempValueList中不存在此市場的字串(市場/帳號)
                         {
                             string defaultCp = regKey.GetValue(t).ToString();
                             // SetValue receives the full key path, so this write goes by name
                             // rather than through regKey.
-                            Microsoft.Win32.Registry.SetValue(regKey.Name, marketType, defaultCp);                       
+                            Microsoft.Win32.Registry.SetValue(regKey.Name, accountValueName, defaultCp);                       
                         }                        
                     }
                 }
