@@ -11,7 +11,7 @@ namespace Fenvivia{
         /// Fields are joined with tabs, so no field may itself contain a tab, or the split on load
         /// moves every later field.
         /// </summary>
-        private static readonly char PersistentStringSpliter = (char)'\t';
+        private static readonly char PersistentStringSpliter = '\t';
         private bool IsEnabled_;
         private string ApiName_ = string.Empty;
         private string UserID_ = string.Empty;
