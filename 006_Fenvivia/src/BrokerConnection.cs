@@ -217,7 +217,7 @@ namespace Fenvivia{
         }
 
         /// <summary>
-        /// 子類在連線中，但允許連線時呼叫本函式。若狀態轉換從 Connecting 改變為 CoonectionReady。反之則無效果。
+        /// 子類在連線中，但允許連線時呼叫本函式。若目前狀態不是 ConnectionReady(不論是否為 Connecting)，則改變為 ConnectionReady；若已是 ConnectionReady 則無效果。
         /// </summary>
         protected void SetConnectionReady() {
             if(ConnectionState_ != BrokerConnectionState.ConnectionReady)
@@ -411,6 +411,7 @@ namespace Fenvivia{
         }
         /// <summary>
         /// Same steps as ClearOrders, but for every market other than the two domestic ones.
+        /// Unlike ClearOrders, it does not empty FinishedOrders_.
         /// </summary>
         protected virtual void ClearForeignOrders() { //final all day changed , final order
             foreach (var accRec in AccRec.AccList) {
