@@ -69,7 +69,7 @@ namespace Fenvivia
                     // Example: a 2,500-byte file after the second 1 KB block gives 2048/2500*100 =
                     // 81.92, shown as 81. An empty file never enters the loop, so there is no
                     // division by zero.
-                    double dPercentage = ((double)Current / (double)total) * 100;
+                    double dPercentage = ((double)Current / total) * 100;
                     this.Invoke(new MethodInvoker(() => barProgress.Value = (int)dPercentage));
 
                 }
