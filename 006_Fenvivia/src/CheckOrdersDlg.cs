@@ -146,8 +146,7 @@ namespace Fenvivia
                     txNotice.Select (notice.IndexOf("保留的委託"),notice.Length );
                     txNotice.SelectionColor = Color.Red;
 
-                    DialogResult dialogResult = this.ShowDialog ();
-                    return (dialogResult == DialogResult.Yes);
+                    return this.ShowDialog() == DialogResult.Yes;
                 }
                 else
                 {
