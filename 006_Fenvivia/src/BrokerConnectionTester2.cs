@@ -151,8 +151,7 @@ namespace Fenvivia
                     }
                     else if (!String.IsNullOrEmpty(item.Cells[1].Value.ToString()))
                     {
-                        string[] test = item.Cells[1].Value.ToString().Split(':');
-                        account = test[0];
+                        account = item.Cells[1].Value.ToString().Split(':')[0];
                         isSetAccount = true;
                     }
                 }
