@@ -309,8 +309,8 @@ namespace Fenvivia
 						newRollOverSt = RollOverSt.RollOverDay;
 						// This holds hours and minutes only, for example 13:45 gives 1345,
 						// matching the HHMM form of rollOverHHMM.
-						int rollOverHHMMSS = now.Hour * 100 + now.Minute;
-						if (rollOverHHMMSS >= rollOverHHMM)
+						int nowHHMM = now.Hour * 100 + now.Minute;
+						if (nowHHMM >= rollOverHHMM)
 						{
 							// The state is set before DoRollOver because DoRollOver refuses
 							// anything below RollOverDay.
