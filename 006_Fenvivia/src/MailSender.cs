@@ -499,11 +499,11 @@ namespace Fenvivia
                     string[] TCPALogs = Directory.GetFiles(LansaBexTCPA, "*.*", SearchOption.TopDirectoryOnly);
                     if (TCPALogs.Length > 0)
                     {
-                        List<string> aa = getFilesInThreeDays(TCPALogs);
-                        foreach (string oo in aa)
+                        List<string> tcpaLogsInThree = getFilesInThreeDays(TCPALogs);
+                        foreach (string file in tcpaLogsInThree)
                         {
-                            if (!orderFilesInThree.Contains(oo))
-                                orderFilesInThree.Add(oo);
+                            if (!orderFilesInThree.Contains(file))
+                                orderFilesInThree.Add(file);
                         }
                     }
                 }
