@@ -720,7 +720,7 @@ namespace Fenvivia
             int modifyTime = 0;
             foreach (string file in temp)
             {
-                modifyTime = (int)((nowtime.Date - File.GetLastWriteTime(file).Date).Days);
+                modifyTime = (nowtime.Date - File.GetLastWriteTime(file).Date).Days;
                 if (modifyTime >= 0 && modifyTime < 4)
                     result.Add(file);
             }
