@@ -37,7 +37,7 @@ namespace Fenvivia
         public string problemDiscript;
         public string mailSubject;
         public string mailID;
-        internal int iCategoy = 4;
+        internal int iCategoy = (int)enunCategoy.其他問題;
         string problemCategory { get { return Enum.GetName(typeof(enunCategoy), iCategoy); } }
         public StringBuilder mailContent = new StringBuilder();
         public enuMailState mailState_ = enuMailState.None;
