@@ -207,7 +207,7 @@ namespace Fenvivia
                 MailMsg.ReplyTo = mailReply;
 
                 string SmtpServer = ConfigurationManager.AppSettings["SmtpServer"];
-                /*給SmtpClient傳送SmtpServer參數*/
+                /*SmtpClient使用固定主機smtp.gmail.com，上面讀取的SmtpServer未使用*/
                 client = new SmtpClient("smtp.gmail.com");
                 client.UseDefaultCredentials  = false;
                 client.EnableSsl = true;
