@@ -223,9 +223,9 @@ namespace Fenvivia
 		{
 			int todayYYYYMMDD = Tools.GetTodayYYYYMMDD();
 			// Walks backwards so RemoveAt does not shift the rows still to be visited.
-			for (int rowCount = dgvDeliveryMonths.RowCount - 1; rowCount >= 0; --rowCount)
+			for (int rowIndex = dgvDeliveryMonths.RowCount - 1; rowIndex >= 0; --rowIndex)
 			{
-				DataGridViewRow row = dgvDeliveryMonths.Rows[rowCount];
+				DataGridViewRow row = dgvDeliveryMonths.Rows[rowIndex];
 				if (row.IsNewRow) continue;
 				int v = Tools.TryParseDate(Tools.Object2String(row.Cells[0]), true);
 				// A row is kept if its start date, rollover date or delivery month is today or
@@ -234,7 +234,7 @@ namespace Fenvivia
 				v = Tools.TryParseDate(Tools.Object2String(row.Cells[1]), true);
 				if (v >= todayYYYYMMDD) continue;
 				if (Tools.Object2<int>(row.Cells[2]) >= todayYYYYMMDD / 100) continue;
-				dgvDeliveryMonths.Rows.RemoveAt(rowCount);
+				dgvDeliveryMonths.Rows.RemoveAt(rowIndex);
 			}
 		}
 
@@ -255,11 +255,11 @@ namespace Fenvivia
 			this.cbDeliveryMonthModName.Items.CopyTo(strs, 0);
 			colDeliveryMonthMod.Items.AddRange(strs);
 
-			for (int rowCount = dgvRollOvers.Rows.Count - 1; rowCount >= 0; --rowCount)
+			for (int rowIndex = dgvRollOvers.Rows.Count - 1; rowIndex >= 0; --rowIndex)
 			{
-				if (dgvRollOvers.Rows[rowCount].IsNewRow) continue;
-				CheckRollOverAccRec(rowCount, null);
-				CheckRollOverModName(rowCount, null);
+				if (dgvRollOvers.Rows[rowIndex].IsNewRow) continue;
+				CheckRollOverAccRec(rowIndex, null);
+				CheckRollOverModName(rowIndex, null);
 			}
 		}
 		void LoadSettings(InventoryRollOverSetting rollOverSetting)
