@@ -167,7 +167,7 @@ namespace Fenvivia
 
 			// Covers the start and rollover columns only. Start must be ≤ rollover, so a start of
 			// 0 always passes.
-			if (e.ColumnIndex <= 1)
+			if (e.ColumnIndex <= COLIDX_ROLLOVERDATE)
 			{
 				DataGridViewRow row = dgvDeliveryMonths.Rows[e.RowIndex];
 				row.Cells[e.ColumnIndex].ErrorText = Tools.Object2<int>(row.Cells[COLIDX_STARTDATE]) <= Tools.Object2<int>(row.Cells[COLIDX_ROLLOVERDATE])
@@ -182,7 +182,7 @@ namespace Fenvivia
 			int v = Tools.TryParseDate(value.ToString(), e.ColumnIndex < COLIDX_DELIVERYMONTH);
 			// A negative result is rejected except in the start column, where an empty or unparsed
 			// start means "after the old contract's forced rollover".
-			if (v < 0 && e.ColumnIndex != 0)
+			if (v < 0 && e.ColumnIndex != COLIDX_STARTDATE)
 			{
 				e.Cancel = true;
 				MessageBox.Show("日期格式錯誤", this.dgvDeliveryMonths.Columns[e.ColumnIndex].HeaderText, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -194,7 +194,7 @@ namespace Fenvivia
 					if (dgvDeliveryMonths.Rows[i].Index == e.RowIndex || dgvDeliveryMonths.Rows[i].IsNewRow) continue;
 					// An empty entry is never a duplicate.
 					if (String.IsNullOrEmpty(e.FormattedValue.ToString())) continue;
-					if (Tools.Object2<int>(Tools.TryParseDate(Tools.Object2String(dgvDeliveryMonths.Rows[i].Cells[2]), false))
+					if (Tools.Object2<int>(Tools.TryParseDate(Tools.Object2String(dgvDeliveryMonths.Rows[i].Cells[COLIDX_DELIVERYMONTH]), false))
 						==
 						Tools.Object2<int>(Tools.TryParseDate(e.FormattedValue.ToString(), false)))
 					{
@@ -227,13 +227,13 @@ namespace Fenvivia
 			{
 				DataGridViewRow row = dgvDeliveryMonths.Rows[rowIndex];
 				if (row.IsNewRow) continue;
-				int v = Tools.TryParseDate(Tools.Object2String(row.Cells[0]), true);
+				int v = Tools.TryParseDate(Tools.Object2String(row.Cells[COLIDX_STARTDATE]), true);
 				// A row is kept if its start date, rollover date or delivery month is today or
 				// later. The delivery month is compared by month through todayYYYYMMDD / 100.
 				if (v >= todayYYYYMMDD) continue;
-				v = Tools.TryParseDate(Tools.Object2String(row.Cells[1]), true);
+				v = Tools.TryParseDate(Tools.Object2String(row.Cells[COLIDX_ROLLOVERDATE]), true);
 				if (v >= todayYYYYMMDD) continue;
-				if (Tools.Object2<int>(row.Cells[2]) >= todayYYYYMMDD / 100) continue;
+				if (Tools.Object2<int>(row.Cells[COLIDX_DELIVERYMONTH]) >= todayYYYYMMDD / 100) continue;
 				dgvDeliveryMonths.Rows.RemoveAt(rowIndex);
 			}
 		}
