@@ -283,7 +283,7 @@ namespace Fenvivia
 				// The method comes from the leading digit of the combo text, so "2. ..." gives '2'
 				// - '0' = 2. An empty cell defaults to Spread. Item texts must keep starting with
 				// the enum's digit.
-				InventoryRollOverMethod rollOverMethod = String.IsNullOrEmpty(sRollOverMethod) ? InventoryRollOverMethod.Spread : (InventoryRollOverMethod)((int)sRollOverMethod[0] - (int)'0');
+				InventoryRollOverMethod rollOverMethod = String.IsNullOrEmpty(sRollOverMethod) ? InventoryRollOverMethod.Spread : (InventoryRollOverMethod)(sRollOverMethod[0] - '0');
 
 				rollOverSetting.Add(
 					accRec,
