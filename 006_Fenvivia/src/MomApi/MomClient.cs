@@ -183,8 +183,8 @@ namespace MomApi
             // pdata is IntPtr.Zero because the callbacks reach this instance through the
             // delegates, not through pdata.
             Impl_ = MsCliCreateConnection(mesParam, user, pass, ref Callbacks_, IntPtr.Zero); 
-            // True only means a handle was created; the connection outcome arrives later through
-            // OnConnectNotifyEvent.
+            // TMsCliHandle.IsInvalid always returns false, so this always returns true; the
+            // connection outcome arrives later through OnConnectNotifyEvent.
             return !Impl_.IsInvalid;
         }
 
@@ -325,7 +325,7 @@ namespace MomApi
                 // The address is valid only until pin.Free, so the native call must be done with
                 // it by the time it returns.
                 return MsCliPublishLen(Impl_, ref destPub, subName, pin.AddrOfPinnedObject(),
-                    (int)message.Length,
+                    message.Length,
                     dmode, ackLevel, ttlSecs);
             }
             finally
