@@ -202,7 +202,7 @@ namespace Fenvivia
 
 			// Clamped to 1..10000 because NumericUpDown.Value throws ArgumentOutOfRangeException
 			// outside Minimum..Maximum.
-			edMul.Value = (decimal)mod.Mul < edMul.Minimum ? edMul.Minimum : (decimal)mod.Mul > edMul.Maximum ? edMul.Maximum : (decimal)mod.Mul;
+			edMul.Value = mod.Mul < edMul.Minimum ? edMul.Minimum : mod.Mul > edMul.Maximum ? edMul.Maximum : mod.Mul;
 
 			dgvStrikePrice.Rows.AddRange( rows );
 		}
