@@ -153,9 +153,8 @@ namespace Fenvivia
             {
                 byte[] messageBytes = ClearTextEncoding_.GetBytes(clearText);
                 byte[] signedBytes = Sign(messageBytes);
-                byte[] encoded = signedBytes;
 
-                signedAndEncryptedTxt = Base64Encode(encoded);
+                signedAndEncryptedTxt = Base64Encode(signedBytes);
 
             }
             catch (System.Exception ex)
