@@ -94,7 +94,7 @@ namespace Fenvivia
                             //將月份補正
                             int per = (dateInt % 100) - 1 + extInt;	//計算差異。
                             // Leaves only the digits above the month, e.g. 2411 becomes 24.
-                            dateInt /= 100;									//取出商品代號。
+                            dateInt /= 100;									//取出年份。
 
                             // per is the zero-based month after the shift. The negative branch
                             // subtracts 11 before dividing because integer division truncates
@@ -150,8 +150,8 @@ namespace Fenvivia
         public EMethodArgs(int qtySplit, APOrder apOrder, AccRec accRec, ref SNewOrder reqOrder, InventoryTable invTable, BrokerOrderCreater bordCreater)
         {
             SOrder = reqOrder;
-            // Side_ 0 counts as a positive quantity, any other side as negative.
-            QtyLeft = (int)reqOrder.Side_ == 0 ? reqOrder.Quantity_ : -reqOrder.Quantity_;
+            // Side_ Buy counts as a positive quantity, any other side as negative.
+            QtyLeft = reqOrder.Side_ == OrderSide.Buy ? reqOrder.Quantity_ : -reqOrder.Quantity_;
             // A positive split takes the sign of a negative quantity: quantity 10 on the negative
             // side with split 3 gives QtyLeft -10 and QtySplit -3.
             if (QtyLeft < 0 && qtySplit > 0)
