@@ -520,22 +520,22 @@ namespace Fenvivia
                             {
                                 if (this.BrokerSymbol_.Kind1 == BrokerSymbolKind.Call)
                                 {
-                                    stdPrice = Tools.BS_Price(true, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, buyVolatility, dividendYield, 0).ToString("0.000");
+                                    stdPrice = Tools.BS_Price(true, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, buyVolatility, dividendYield, Tools.PriceModel_BS).ToString("0.000");
                                 }
                                 else
                                 {
-                                    stdPrice = Tools.BS_Price(false, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, buyVolatility, dividendYield, 0).ToString("0.000");
+                                    stdPrice = Tools.BS_Price(false, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, buyVolatility, dividendYield, Tools.PriceModel_BS).ToString("0.000");
                                 }
                             }
                             else
                             {
                                 if (this.BrokerSymbol_.Kind1 == BrokerSymbolKind.Call)
                                 {
-                                    stdPrice = Tools.BS_Price(true, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, sellVolatility, dividendYield, 0).ToString("0.000");
+                                    stdPrice = Tools.BS_Price(true, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, sellVolatility, dividendYield, Tools.PriceModel_BS).ToString("0.000");
                                 }
                                 else
                                 {
-                                    stdPrice = Tools.BS_Price(false, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, sellVolatility, dividendYield, 0).ToString("0.000"); ;
+                                    stdPrice = Tools.BS_Price(false, orderCost, this.BrokerSymbol_.IntStrikePrice1, riskFreeRate, overDayMaturity, sellVolatility, dividendYield, Tools.PriceModel_BS).ToString("0.000"); ;
                                 }
                             }
 
