@@ -9,11 +9,11 @@ namespace Fenvivia
     /// </summary>
     static class TickHelperFactory
     {
-        static SortedDictionary<TickMarket, ITickHelper> TickHelpies;
+        static SortedDictionary<TickMarket, ITickHelper> TickHelpers;
 
         static TickHelperFactory()
         {
-            TickHelpies = new SortedDictionary<TickMarket, ITickHelper>();
+            TickHelpers = new SortedDictionary<TickMarket, ITickHelper>();
             AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
         }
 
@@ -27,7 +27,7 @@ namespace Fenvivia
             ITickHelper helper = null;
             // On first creation the callback goes to the helper's constructor. For a cached helper
             // it runs at once only if the helper is already ready; otherwise it is dropped.
-            if (!TickHelpies.TryGetValue(market, out helper))
+            if (!TickHelpers.TryGetValue(market, out helper))
             {
                 switch (market)
                 {
@@ -40,7 +40,7 @@ namespace Fenvivia
                 }
                 // An unhandled market returns null and nothing is cached.
                 if (helper!=null)
-                    TickHelpies.Add(market, helper);
+                    TickHelpers.Add(market, helper);
             }
             else if (readyCallback!=null && helper.IsReady)
             {
@@ -56,13 +56,13 @@ namespace Fenvivia
 
         public static void Clear()
         {
-            foreach (var h in TickHelpies.Values)
+            foreach (var h in TickHelpers.Values)
             {
                 if (h is IDisposable)
                     ((IDisposable)h).Dispose();
             }
             // After Clear, the next Create builds a new helper and reads the rule file again.
-            TickHelpies.Clear();
+            TickHelpers.Clear();
         }
     }
 }
