@@ -25,8 +25,9 @@ namespace Fenvivia
         public static ITickHelper Create(TickMarket market, Action<ITickHelper> readyCallback)
         {
             ITickHelper helper = null;
-            // On first creation the callback goes to the helper's constructor. For a cached helper
-            // it runs at once only if the helper is already ready; otherwise it is dropped.
+            // On first creation the callback is passed to the helper's constructor, which neither
+            // stores nor calls it. For a cached helper it runs at once only if the helper is
+            // already ready; otherwise it is dropped.
             if (!TickHelpers.TryGetValue(market, out helper))
             {
                 switch (market)
