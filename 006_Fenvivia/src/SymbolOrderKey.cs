@@ -178,7 +178,7 @@ namespace Fenvivia
             get
             {
                 string strPS = string.Empty;
-                foreach (SymbolOrderQty kay in this)
+                foreach (SymbolOrderQty qty in this)
                 {
                     // Entries are joined with '|' and fields with ','. The first entry has no
                     // leading '|', so two entries give "a,1,...|b,2,...". Price step is not
@@ -186,13 +186,13 @@ namespace Fenvivia
                     strPS += string.Format((string.IsNullOrEmpty(strPS)) ? 
                         "{0},{1},{2},{3},{4},{5},{6}" : 
                         "|{0},{1},{2},{3},{4},{5},{6}", 
-                        kay.SymbolKey, 
-                        kay.Quantity,
-                        kay.SymbolMarket.ID, 
-                        kay.PriceMultiple,
-                        kay.BuyVolatility,
-                        kay.SellVolatility,
-                        kay.RiskFreeInterestRate);
+                        qty.SymbolKey, 
+                        qty.Quantity,
+                        qty.SymbolMarket.ID, 
+                        qty.PriceMultiple,
+                        qty.BuyVolatility,
+                        qty.SellVolatility,
+                        qty.RiskFreeInterestRate);
                 }
 
                 return strPS;
