@@ -44,12 +44,12 @@ namespace Fenvivia
                 }
                 // A strategy name containing ',' is cut at the first comma, and '-' inside a field
                 // shifts the account parts.
-                string[] psw = value.Split('-');
-                if (psw.Length >= 3)
+                string[] accParts = value.Split('-');
+                if (accParts.Length >= 3)
                 {
-                    this.BranchID = psw[0];
-                    this.AcNo = psw[1];
-                    this.SubAcNo = psw[2];
+                    this.BranchID = accParts[0];
+                    this.AcNo = accParts[1];
+                    this.SubAcNo = accParts[2];
                 }
             }
         }
