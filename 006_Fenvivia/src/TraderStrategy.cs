@@ -74,9 +74,9 @@ namespace Fenvivia
             return SymbolsMap.Add(quoteSymbolID, osymb, subRegKey);
         }
 
-        internal static TraderStrategy Load(string stragegyRegKey, string StrategyName)
+        internal static TraderStrategy Load(string strategyRegKey, string strategyName)
         {
-            string subRegKey = stragegyRegKey + @"\" + StrategyName;
+            string subRegKey = strategyRegKey + @"\" + strategyName;
             TraderStrategy result = null;
             try
             {
@@ -94,13 +94,13 @@ namespace Fenvivia
 
             if (result == null)
                 result = new TraderStrategy();
-            result.StrategyName = StrategyName;
+            result.StrategyName = strategyName;
             return result;
         }
 
-        internal string Save(string stragegyRegKey)
+        internal string Save(string strategyRegKey)
         {
-            string subRegKey = stragegyRegKey + @"\" + StrategyName;
+            string subRegKey = strategyRegKey + @"\" + StrategyName;
             string error;
             try
             {
