@@ -34,11 +34,11 @@ namespace Fenvivia
             if (string.IsNullOrEmpty(strategyName))
             {
                 //若傳入的名稱為空, 則找一個default的Strategy回傳
-                foreach (TraderStrategy str in Strategies_.Values)
+                foreach (TraderStrategy item in Strategies_.Values)
                 {
-                    if (str.IsDefault)
+                    if (item.IsDefault)
                     {
-                        strategy = str;
+                        strategy = item;
                         return true;
                     }
                 }
@@ -77,18 +77,18 @@ namespace Fenvivia
 
         public void Load(string commonRegKey)
         {
-            string stragegiesRegKey = commonRegKey + @"\Strategy";
+            string strategiesRegKey = commonRegKey + @"\Strategy";
             Strategies_.Clear();
             try
             {
                 Microsoft.Win32.RegistryKey reg = Microsoft.Win32.Registry.CurrentUser;
-                reg = reg.OpenSubKey(stragegiesRegKey);
+                reg = reg.OpenSubKey(strategiesRegKey);
                 if (reg != null)
                 {
                     string[] subKeys = reg.GetSubKeyNames();
                     foreach (string subKey in subKeys)
                     {
-                        try { Add(TraderStrategy.Load(stragegiesRegKey, subKey)); }
+                        try { Add(TraderStrategy.Load(strategiesRegKey, subKey)); }
                         catch { }
                     }
                     reg.Close();
@@ -115,10 +115,10 @@ namespace Fenvivia
                     reg.Close();
                 }
 
-                string stragegiesRegKey = commonRegKey + @"\Strategy";
+                string strategiesRegKey = commonRegKey + @"\Strategy";
                 foreach (TraderStrategy strategy in Strategies_.Values)
                 {
-                    error = strategy.Save(stragegiesRegKey);
+                    error = strategy.Save(strategiesRegKey);
                     if (!string.IsNullOrEmpty(error))
                         return "Cannot save Strategy: " + error;
                 }
