@@ -165,11 +165,11 @@ namespace Fenvivia
 				if (this.Recs_ != null)
 				{
 					int index = -1;
-					foreach (TRec set in this.Recs_)
+					foreach (TRec rec in this.Recs_)
 					{
 						if (++index != 0)
 							str += ";";
-						str += set.PersistentString;
+						str += rec.PersistentString;
 					}
 				}
 				return str;
