@@ -180,7 +180,7 @@ namespace Fenvivia
 			}
 		}
 		/// <summary>
-		/// Clears first, then creates one record per ';'-separated entry.
+		/// Clears first, then creates one record per non-empty ';'-separated entry.
 		/// </summary>
 		public void SetPersistentString(string value, BrokerOrderCreaters creaters)
 		{
