@@ -1676,16 +1676,16 @@ namespace Fenvivia {
                 // any check. A row with a symbol ID needs a value in this column.
                 string cellPriceMultipleStr = row.Cells[SymbolsPanel_.colPriceMultiple.Index].Value.ToString();
                 if (cellPriceMultipleStr.Contains(",")) {
-                    string[] styles = cellPriceMultipleStr.Split(',');
-                    if (styles.Length > 1) {
-                        priceMultipleStr = styles[0];
-                        buyVtlStr = styles[1];
+                    string[] parts = cellPriceMultipleStr.Split(',');
+                    if (parts.Length > 1) {
+                        priceMultipleStr = parts[0];
+                        buyVtlStr = parts[1];
                     }
-                    if (styles.Length > 2) {
-                        sellVtlStr = styles[2];
+                    if (parts.Length > 2) {
+                        sellVtlStr = parts[2];
                     }
-                    if (styles.Length > 3) {
-                        rfiRate = styles[3];
+                    if (parts.Length > 3) {
+                        rfiRate = parts[3];
                     }
                 } else {
                     priceMultipleStr = cellPriceMultipleStr;
@@ -1827,17 +1827,17 @@ namespace Fenvivia {
             } else if (e.ColumnIndex == this.SymbolsPanel_.colPriceMultiple.Index) {
                 double doubleValue = 1;
                 if (cellValue.Contains(",")) {
-                    string[] styles = cellValue.Split(',');
-                    if (styles.Length > 1 && !double.TryParse(styles[0], out doubleValue)) {
+                    string[] parts = cellValue.Split(',');
+                    if (parts.Length > 1 && !double.TryParse(parts[0], out doubleValue)) {
                         errorText = this.SymbolsPanel_.colPriceMultiple.HeaderText + "輸入倍數格式錯誤";
                     }
-                    if (styles.Length > 1 && string.Compare(styles[1], string.Empty) != 0 && !double.TryParse(styles[1], out doubleValue)) {
+                    if (parts.Length > 1 && string.Compare(parts[1], string.Empty) != 0 && !double.TryParse(parts[1], out doubleValue)) {
                         errorText = this.SymbolsPanel_.colPriceMultiple.HeaderText + "輸入買價波動率格式錯誤";
                     }
-                    if (styles.Length > 2 && string.Compare(styles[2], string.Empty) != 0 && !double.TryParse(styles[2], out doubleValue)) {
+                    if (parts.Length > 2 && string.Compare(parts[2], string.Empty) != 0 && !double.TryParse(parts[2], out doubleValue)) {
                         errorText = this.SymbolsPanel_.colPriceMultiple.HeaderText + "輸入賣價波動率格式錯誤";
                     }
-                    if (styles.Length > 3 && string.Compare(styles[3], string.Empty) != 0 && !double.TryParse(styles[3], out doubleValue)) {
+                    if (parts.Length > 3 && string.Compare(parts[3], string.Empty) != 0 && !double.TryParse(parts[3], out doubleValue)) {
                         errorText = this.SymbolsPanel_.colPriceMultiple.HeaderText + "輸入無風險利率格式錯誤";
                     }
 
