@@ -1477,7 +1477,7 @@ namespace Fenvivia {
                 // MktBetterAfter values after DoNothing and RptDealOnSubmitted. Index 0 saves
                 // ChgPriToMarket and index 1 saves CancelOrder, which matches how LoadStrategy
                 // maps those two values back to indices 0 and 1.
-                strategy.Mkt2LimitBetterAfter = (MktBetterAfter)(cbMkt2LimitBetterAfter.SelectedIndex + 2);
+                strategy.Mkt2LimitBetterAfter = (MktBetterAfter)(cbMkt2LimitBetterAfter.SelectedIndex + (int)MktBetterAfter.ChgPriToMarket);
             }
             strategy.GroupOrderType = rbGroupOrderExact.Checked ? GroupOrderType.Exact : GroupOrderType.Loose;
 
