@@ -1345,15 +1345,15 @@ namespace Fenvivia
 
         public static Microsoft.Win32.RegistryKey CreateSubKey(string subkey, out string errmsg)
         {
-            Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
-            currentUser = currentUser.CreateSubKey(subkey);
-            if(currentUser == null)
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser;
+            key = key.CreateSubKey(subkey);
+            if(key == null)
             {
                 errmsg = "Create reg key fail! 儲存機碼建立失敗!";
-                return currentUser;
+                return key;
             }
             errmsg = string.Empty;
-            return currentUser;
+            return key;
         }
 
         /// <summary>
@@ -1730,21 +1730,21 @@ namespace Fenvivia
             string errmsg;
             try
             {
-                Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
-                currentUser = currentUser.OpenSubKey(regKey, true);
-                if (currentUser != null)
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser;
+                key = key.OpenSubKey(regKey, true);
+                if (key != null)
                 {
                     try
                     {
-                        currentUser.DeleteSubKeyTree(subKey);
+                        key.DeleteSubKeyTree(subKey);
                     }
                     catch
                     {
                     }
-                    currentUser.Close();
+                    key.Close();
                 }
-                currentUser = CreateSubKey(regKey + @"\" + subKey, out errmsg);
-                if (currentUser != null)
+                key = CreateSubKey(regKey + @"\" + subKey, out errmsg);
+                if (key != null)
                 {
                     int strModifier = 0;
                     string strName = string.Empty;
@@ -1755,11 +1755,11 @@ namespace Fenvivia
                     {
                         if ((strName != null) && (strValue != null))
                         {
-                            SetRegistryKeyValue(currentUser, strName, strValue);
+                            SetRegistryKeyValue(key, strName, strValue);
                         }
                     }
-                    mods.SaveModsParams(currentUser);
-                    currentUser.Close();
+                    mods.SaveModsParams(key);
+                    key.Close();
                     return string.Empty;
                 }
             }
