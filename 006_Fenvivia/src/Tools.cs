@@ -1746,12 +1746,12 @@ namespace Fenvivia
                 key = CreateSubKey(regKey + @"\" + subKey, out errmsg);
                 if (key != null)
                 {
-                    int strModifier = 0;
+                    int index = 0;
                     string strName = string.Empty;
                     string strValue = string.Empty;
                     // GetPersistentString is called with 0, 1, 2, … until it returns false. Pairs
                     // with a null name or value are skipped.
-                    while (mods.GetPersistentString(strModifier++, ref strName, ref strValue))
+                    while (mods.GetPersistentString(index++, ref strName, ref strValue))
                     {
                         if ((strName != null) && (strValue != null))
                         {
