@@ -2268,15 +2268,15 @@ namespace Fenvivia
             bool flag;
             try
             {
-                Rectangle empty = Rectangle.Empty;
+                Rectangle bounds = Rectangle.Empty;
                 Screen[] allScreens = Screen.AllScreens;
                 foreach (Screen screen in allScreens)
                 {
-                    empty = Rectangle.Union(empty, screen.Bounds);
+                    bounds = Rectangle.Union(bounds, screen.Bounds);
                 }
-                Bitmap image = new Bitmap(empty.Width, empty.Height);
+                Bitmap image = new Bitmap(bounds.Width, bounds.Height);
                 Graphics graphics = Graphics.FromImage(image);
-                graphics.CopyFromScreen(new Point(empty.X, empty.Y), new Point(0, 0), new Size(empty.Width, empty.Height));
+                graphics.CopyFromScreen(new Point(bounds.X, bounds.Y), new Point(0, 0), new Size(bounds.Width, bounds.Height));
                 IntPtr hdc = graphics.GetHdc();
                 graphics.ReleaseHdc(hdc);
                 if (string.IsNullOrEmpty(path))
