@@ -2605,7 +2605,7 @@ namespace Fenvivia
             {
                 return 0;
             }
-            int tempInt = 0;
+            int packed = 0;
             int parts = 0;
             int number = 0;
             int length = value.Length;
@@ -2631,7 +2631,7 @@ namespace Fenvivia
                 {
                     number += 2000;
                 }
-                tempInt = (tempInt * 100) + number;
+                packed = (packed * 100) + number;
                 parts++;
                 number = 0;
                 // Skips every separator character so that repeated separators such as "24 / 3"
@@ -2645,18 +2645,18 @@ namespace Fenvivia
                     position++;
                 }
             }
-            if(tempInt <= 0)
+            if(packed <= 0)
             {
                 return -1;
             }
             // Four digits or fewer means the input held no four-digit year. For example, the lone
             // run "0305" packs as 305, which becomes 200305, read as year 2003, month 05, when
             // only a month is wanted.
-            if(tempInt < 9999)
+            if(packed < 9999)
             {
                 if(!isDayNeeded)
                 {
-                    return 200000 + tempInt;
+                    return 200000 + packed;
                 }
                 return -1;
             }
@@ -2664,36 +2664,36 @@ namespace Fenvivia
             {
                 // A six-digit packed value such as 240305 gives year 24 here, so 20000000 is added
                 // to give 20240305.
-                int year = tempInt / 10000;
+                int year = packed / 10000;
                 if (year < 100)
                 {
-                    tempInt += 20000000;
+                    packed += 20000000;
                     year += 2000;
                 }
                 try
                 {
                     // Built only to reject impossible days and months such as a 13th month or a
                     // 30th of February. The resulting value is discarded.
-                    new DateTime(year, (tempInt / 100) % 100, tempInt % 100);
+                    new DateTime(year, (packed / 100) % 100, packed % 100);
                 }
                 catch
                 {
                     return -1;
                 }
-                return tempInt;
+                return packed;
             }
             // Without a day, the packed value is read as yyyyMM, so its last two digits must form
             // a month from 1 to 12.
-            int month = tempInt % 100;
+            int month = packed % 100;
             if ((month <= 0) || (month > 12))
             {
                 return -1;
             }
-            if (tempInt <= 9999)
+            if (packed <= 9999)
             {
-                return 200000 + tempInt;
+                return 200000 + packed;
             }
-            return tempInt;
+            return packed;
         }
 
         /// <summary>
