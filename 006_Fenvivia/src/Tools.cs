@@ -413,21 +413,21 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     if (bCP)
                     {
                         return CallDelta(sp, ex, r, ttm, sigma);
                     }
                     return PutDelta(sp, ex, r, ttm, sigma);
 
-                case 1:
+                case PriceModel_BSQ:
                     if (bCP)
                     {
                         return CallQDelta(sp, ex, r, ttm, sigma, q);
                     }
                     return PutQDelta(sp, ex, r, ttm, sigma, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     if (bCP)
                     {
                         return FutCallDelta(sp, ex, r, ttm, sigma);
@@ -441,13 +441,13 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     return OptionGamma(sp, ex, r, ttm, sigma);
 
-                case 1:
+                case PriceModel_BSQ:
                     return OptionQGamma(sp, ex, r, ttm, sigma, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     return FutOptionGamma(sp, ex, r, ttm, sigma);
             }
             return 0.0;
@@ -461,21 +461,21 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     if (bCP)
                     {
                         return ImpVol_CallNewton(sp, ex, r, ttm, pcp);
                     }
                     return ImpVol_PutNewton(sp, ex, r, ttm, pcp);
 
-                case 1:
+                case PriceModel_BSQ:
                     if (bCP)
                     {
                         return ImpVol_QCallNewton(sp, ex, r, ttm, pcp, q);
                     }
                     return ImpVol_QPutNewton(sp, ex, r, ttm, pcp, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     if (bCP)
                     {
                         return ImpVol_FutCallNewton(sp, ex, r, ttm, pcp);
@@ -514,21 +514,21 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     if (bCP)
                     {
                         return BS_CPrice(sp, ex, r, ttm, sigma);
                     }
                     return BS_PPrice(sp, ex, r, ttm, sigma);
 
-                case 1:
+                case PriceModel_BSQ:
                     if (bCP)
                     {
                         return BSQ_CPrice(sp, ex, r, ttm, sigma, q);
                     }
                     return BSQ_PPrice(sp, ex, r, ttm, sigma, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     if (bCP)
                     {
                         return BSFut_CPrice(sp, ex, r, ttm, sigma);
@@ -542,21 +542,21 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     if (bCP)
                     {
                         return CallRho(sp, ex, r, ttm, sigma);
                     }
                     return PutRho(sp, ex, r, ttm, sigma);
 
-                case 1:
+                case PriceModel_BSQ:
                     if (bCP)
                     {
                         return CallQRho(sp, ex, r, ttm, sigma, q);
                     }
                     return PutQRho(sp, ex, r, ttm, sigma, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     if (bCP)
                     {
                         return FutCallRho(sp, ex, r, ttm, sigma);
@@ -570,21 +570,21 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     if (bCP)
                     {
                         return CallTheta(sp, ex, r, ttm, sigma);
                     }
                     return PutTheta(sp, ex, r, ttm, sigma);
 
-                case 1:
+                case PriceModel_BSQ:
                     if (bCP)
                     {
                         return CallQTheta(sp, ex, r, ttm, sigma, q);
                     }
                     return PutQTheta(sp, ex, r, ttm, sigma, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     if (bCP)
                     {
                         return FutCallTheta(sp, ex, r, ttm, sigma);
@@ -598,13 +598,13 @@ namespace Fenvivia
         {
             switch (greeksMethod)
             {
-                case 0:
+                case PriceModel_BS:
                     return OptionVega(sp, ex, r, ttm, sigma);
 
-                case 1:
+                case PriceModel_BSQ:
                     return OptionQVega(sp, ex, r, ttm, sigma, q);
 
-                case 2:
+                case PriceModel_BSFut:
                     return FutOptionVega(sp, ex, r, ttm, sigma);
             }
             return 0.0;
