@@ -1987,18 +1987,15 @@ namespace Fenvivia
             int num = 3;
             if (strSymbol.Contains("TX1"))
             {
-                num = 1;
-                return num;
+                return 1;
             }
             if (strSymbol.Contains("TX2"))
             {
-                num = 2;
-                return num;
+                return 2;
             }
             if (strSymbol.Contains("TX4"))
             {
-                num = 4;
-                return num;
+                return 4;
             }
             if (strSymbol.Contains("TX5"))
             {
@@ -2020,8 +2017,7 @@ namespace Fenvivia
             if ((((iYYYY < 2012) || (iMM < 1)) || (iMM > 12)) || ((iMaturityWeek < 0) || 
             (iMaturityWeek > 5)))
             {
-                num = 0;
-                return num;
+                return 0;
             }
             // Finds the first Wednesday of the month. Week n then expires 7*(n-1) days later, so
             // week 3 falls on the third Wednesday.
