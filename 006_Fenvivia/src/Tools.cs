@@ -2026,11 +2026,11 @@ namespace Fenvivia
             {
                 firstWednesday = firstWednesday.AddDays(1.0);
             }
-            DateTime maturity = firstWednesday.AddDays((double)(7 * (iMaturityWeek - 1)));
+            DateTime maturity = firstWednesday.AddDays(7 * (iMaturityWeek - 1));
             // The "d" format gives the numeric DayOfWeek with Sunday as 0. This steps back to the
             // Monday of the current week. On a Sunday it steps forward one day, to the next
             // Monday.
-            DateTime weekStart = today.AddDays((double)(1 - Convert.ToInt32(((Enum)today.DayOfWeek).ToString("d"))));
+            DateTime weekStart = today.AddDays(1 - Convert.ToInt32(today.DayOfWeek.ToString("d")));
             DateTime weekEnd = weekStart.AddDays(6.0);
             if (maturity > weekEnd)
             {
