@@ -75,7 +75,6 @@ namespace Fenvivia
         public string Save(string regKey)
         {
             string excp;
-            string result;
 
             try
             {
@@ -107,8 +106,7 @@ namespace Fenvivia
                         Tools.SetRegistryKeyValue(key2, this.Keys[i++], osymb.GetPersistentString());
 
                     key2.Close();
-                    result = string.Empty;
-                    return result;
+                    return string.Empty;
                 }
             }
             catch (Exception ex) { excp = ex.Message; }
