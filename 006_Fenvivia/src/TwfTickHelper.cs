@@ -44,8 +44,7 @@ namespace Fenvivia
                     int Len = 0, N;
                     while (Len < BuffData.Length && (N = Fs.Read(BuffData, Len, BuffData.Length - Len)) > 0)
                         Len += N;
-					string S = System.Text.Encoding.UTF8.GetString( BuffData, 0, Len );
-                    TwfRuleSetting = S;
+                    TwfRuleSetting = System.Text.Encoding.UTF8.GetString( BuffData, 0, Len );
                     Fs.Close();
                 }
 
