@@ -155,7 +155,7 @@ namespace Fenvivia
         }
 
         /// <summary>
-        /// Trimmed lines; the '\0' padding the helpers leave after the file text, and a BOM, are dropped.
+        /// Trimmed lines; any '\0' characters and a BOM are dropped.
         /// </summary>
         static IEnumerable<string> ReadLines(string text)
         {
