@@ -69,8 +69,9 @@ namespace SecuComp
         }
 
         /// <summary>
-        /// These parse methods throw on malformed JSON and return null on a null or empty reply.
-        /// Fields missing from the reply keep their defaults.
+        /// These parse methods throw on malformed JSON, throw ArgumentNullException on a null
+        /// reply and return null on an empty reply. Fields missing from the reply keep their
+        /// defaults.
         /// </summary>
         public static Model.ISecuComp_QueryStateExResult ParseQueryStateExResult(string result)
         {
