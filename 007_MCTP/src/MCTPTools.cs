@@ -22,8 +22,8 @@ namespace MCTP
         public static string MakeMCSymbolID(ref MTPA_MCSymbolInfo MCSymbolInfo)
         {
             if (string.IsNullOrEmpty(MCSymbolInfo.SymbolName)) return string.Empty;
-            MTPA_MCSymbolInfo2 _MCSymbolInfo2 = _MCSymbolInfo1Convert2(MCSymbolInfo);
-            return MakeMCSymbolID(ref _MCSymbolInfo2);
+            MTPA_MCSymbolInfo2 info2 = ConvertToMCSymbolInfo2(MCSymbolInfo);
+            return MakeMCSymbolID(ref info2);
         }
         /// <summary>
         /// 用來傳送商品資訊(基本資訊)，分隔採用 | ，共六個資訊(採用 int.TryParse 轉型，call 端須注意影響結果) 
@@ -225,23 +225,23 @@ namespace MCTP
         /// <summary>
         /// Convert MCSymbolInfo1 To MCSymbolInfo2
         /// </summary>
-        /// <param name="_1">結構 MTPA_MCSymbolInfo</param>
+        /// <param name="info">結構 MTPA_MCSymbolInfo</param>
         /// <returns>結構 MTPA_MCSymbolInfo2</returns>
-        private static MTPA_MCSymbolInfo2 _MCSymbolInfo1Convert2(MTPA_MCSymbolInfo _1)
+        private static MTPA_MCSymbolInfo2 ConvertToMCSymbolInfo2(MTPA_MCSymbolInfo info)
         {
-            MTPA_MCSymbolInfo2 _ = new MTPA_MCSymbolInfo2();
-            _.SymbolName = _1.SymbolName;
-            _.SymbolCategory = _1.SymbolCategory;
-            _.SymbolDescription = _1.SymbolDescription;
-            _.SymbolExchange = _1.SymbolExchange;
-            _.SymbolExpiry = _1.SymbolExpiry;
-            _.SymbolRoot = _1.SymbolRoot;
-            _.BigPointValue = 1;
-            _.MinMove = 1;
-            _.PriceScale = 0.01;
-            _.PutOrCall = 0;
-            _.StrikePrice = 0;
-            return _;
+            MTPA_MCSymbolInfo2 info2 = new MTPA_MCSymbolInfo2();
+            info2.SymbolName = info.SymbolName;
+            info2.SymbolCategory = info.SymbolCategory;
+            info2.SymbolDescription = info.SymbolDescription;
+            info2.SymbolExchange = info.SymbolExchange;
+            info2.SymbolExpiry = info.SymbolExpiry;
+            info2.SymbolRoot = info.SymbolRoot;
+            info2.BigPointValue = 1;
+            info2.MinMove = 1;
+            info2.PriceScale = 0.01;
+            info2.PutOrCall = 0;
+            info2.StrikePrice = 0;
+            return info2;
         }
     }
 }
