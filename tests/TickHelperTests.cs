@@ -5,18 +5,14 @@ using Xunit;
 
 public class TickHelperTests
 {
-    // The rule text as TwsTickHelper/TwfTickHelper pass it on: the bytes read from the shipped
-    // file (beside the program), decoded without the rest of their buffer. The helpers
+    // The rule text as TwsTickHelper/TwfTickHelper pass it on: the shipped file (beside the
+    // program) decoded as UTF-8. The helpers
     // themselves read from Application.StartupPath, which under the test host is not the output
     // folder.
     static TickHelper Load(string ruleFileName)
     {
-        byte[] buff = new byte[100000];
-        int len;
-        using (FileStream fs = new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ruleFileName), FileMode.Open))
-            len = fs.Read(buff, 0, buff.Length);
         TickHelper helper = new TickHelper();
-        Assert.True(helper.SetRule(System.Text.Encoding.UTF8.GetString(buff, 0, len)), helper.LastMessage);
+        Assert.True(helper.SetRule(System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ruleFileName)))), helper.LastMessage);
         return helper;
     }
 

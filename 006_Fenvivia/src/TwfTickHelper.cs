@@ -33,20 +33,8 @@ namespace Fenvivia
             try
             {
 
-                // The buffer grows to the file size when needed, and only the bytes read are decoded.
-                byte[] BuffData = new byte[100000];
-
                 // 1.load rule file from disk
-                using (FileStream Fs = new System.IO.FileStream(Path.Combine(Application.StartupPath, RuleFileName), System.IO.FileMode.Open))
-                {
-                    if (Fs.Length > BuffData.Length)
-                        BuffData = new byte[Fs.Length];
-                    int Len = 0, N;
-                    while (Len < BuffData.Length && (N = Fs.Read(BuffData, Len, BuffData.Length - Len)) > 0)
-                        Len += N;
-                    TwfRuleSetting = System.Text.Encoding.UTF8.GetString( BuffData, 0, Len );
-                    Fs.Close();
-                }
+                TwfRuleSetting = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(Application.StartupPath, RuleFileName)));
 
                 helper = new TickHelper();
                 helper.SetRule(TwfRuleSetting);

@@ -53,21 +53,9 @@ namespace Fenvivia
             try
             {
 
-                // The buffer grows to the file length when needed, and only the bytes read
-                // are decoded.
-                byte[] BuffData = new byte[100000];
                 // 1.load rule file from disk
-                using (FileStream Fs = new System.IO.FileStream(Path.Combine(Application.StartupPath, RuleFileName), System.IO.FileMode.Open))
-                {
-                    if (Fs.Length > BuffData.Length)
-                        BuffData = new byte[Fs.Length];
-                    int ReadLen = 0, N;
-                    while (ReadLen < BuffData.Length && (N = Fs.Read(BuffData, ReadLen, BuffData.Length - ReadLen)) > 0)
-                        ReadLen += N;
-                    S = System.Text.Encoding.UTF8.GetString(BuffData, 0, ReadLen);
-                    RuleSetting = S;
-                    Fs.Close();
-                }
+                S = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(Application.StartupPath, RuleFileName)));
+                RuleSetting = S;
 
                 helper = new TickHelper();
                 helper.SetRule(S);
