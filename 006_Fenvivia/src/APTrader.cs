@@ -538,8 +538,12 @@ namespace Fenvivia
 				? ((Strategy_.GroupOrderType == GroupOrderType.Exact) ? APOrderType.GroupExact : APOrderType.GroupLoose)
 				: (Strategy_.IsFilledReportMatchPrice ? APOrderType.SingleFilledMatchPrice : APOrderType.SingleFilledOrderPrice));
 
+			// Each account starts from the order's own stop-limit price, which the symbol scales by
+			// its PriceMultiple in place.
+			double stopLimitPrice = SOrder.StopLimitPrice_;
 			foreach (AccQty acc in this.AccGroup_)
 			{
+				SOrder.StopLimitPrice_ = apOrder.StopLimitPrice = stopLimitPrice;
 				// One failing account aborts the whole order and returns null; broker orders
 				// already made for earlier accounts stay on the unreturned apOrder.
 				if (CreateBrokerOrder(apOrder, acc, ref SOrder, invTable, ref result) == false)

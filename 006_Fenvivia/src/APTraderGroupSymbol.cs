@@ -145,9 +145,10 @@ namespace Fenvivia
         protected bool CreateBrokerOrder(List<APTrader.Symbol> symbols, APOrder apOrder, AccQty acc //
             , ref SNewOrder SOrder, InventoryTable invTable, ref string result)
         {
-            // Price and type are saved because each leg overwrites SOrder; both are restored
-            // after the loop and on failure.
+            // Price, stop-limit price and type are saved because each leg overwrites SOrder; they
+            // are restored after the loop and on failure.
             double orderPrice = SOrder.Price_;
+            double orderStopLimitPrice = SOrder.StopLimitPrice_;
             OrderPType orderPType = SOrder.PType_;
 
             string logMsg = string.Empty;
@@ -158,6 +159,7 @@ namespace Fenvivia
                 // e.g. 2 × 3 = 6.
                 SOrder.Quantity_ = smb.OrigQuantity * acc.QtyMul;
                 SOrder.Price_ = orderPrice;
+                SOrder.StopLimitPrice_ = apOrder.StopLimitPrice = orderStopLimitPrice;
 
                 // Any leg with option pricing values other than 100, 0 and 2 is sent as limit;
                 // otherwise it keeps the original price type.
@@ -193,11 +195,13 @@ namespace Fenvivia
                 if (smb.CreateBrokerOrder(this.QtySplit, apOrder, acc, ref SOrder, invTable, ref result, iPriceStep) == false)
                 {
                     SOrder.Price_ = orderPrice;
+                    SOrder.StopLimitPrice_ = orderStopLimitPrice;
                     SOrder.PType_ = orderPType;
                     return false;
                 }
             }
             SOrder.Price_ = orderPrice;
+            SOrder.StopLimitPrice_ = orderStopLimitPrice;
             SOrder.PType_ = orderPType;
             return true;
         }
