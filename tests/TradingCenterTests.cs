@@ -88,5 +88,9 @@ public class TradingCenterTests
             Pump(4500);
             Assert.Equal(1, creater.Created.Reconnects);
         });
+        // A job between midnight and 01:00 keeps its time through the saved form.
+        var jobs = new BrokerTimeJobs();
+        jobs.Add(3000, BrokerTimeJob.Reconnect);
+        Assert.Equal(3000, new BrokerTimeJobs { PersistentString = jobs.PersistentString }.TimeHHMMSS[0]);
     }
 }

@@ -69,14 +69,15 @@ namespace Fenvivia{
         private string ToString(bool isDesp) {
             string ret = string.Empty;
             // In display form 93000 becomes "09:30:00=<description>"; in persisted form it is
-            // written as "93000=<int job>".
+            // written as "93000=<int job>", at least five digits (00:36:12 as "03612"), which
+            // Tools.TryParseTime reads back as hhmmss.
             for (int i = Jobs_.Count, j = 0; j < i; j++) {
                 if (!string.IsNullOrEmpty(ret))
                     ret += ",";
                 int hhmmss = Jobs_.Keys[j];
                 ret += isDesp ?
                     string.Format("{0:D2}:{1:D2}:{2:D2}={3}", hhmmss / 10000, (hhmmss / 100) % 100, hhmmss % 100, Jobs_.Values[j].GetDescription())
-                    : string.Format("{0}={1}", hhmmss, (int)Jobs_.Values[j]);
+                    : string.Format("{0:D5}={1}", hhmmss, (int)Jobs_.Values[j]);
             }
             return ret;
         }
