@@ -5,7 +5,7 @@
 // Usage: mono HostExample.exe <apSymbolID or ""> [option|step]...
 //   options: strategy=NAME  acc=BRANCH-ACNO-SUB (trader's fixed account)  oacc=BRANCH-ACNO-SUB (on the order)
 //            sym=SYMBOL/MARKET (the order's symbol, for a trader on an empty symbol)
-//   steps:   buy:QTY:L600 | sell:QTY:M600 (market, reference 600) | buy:QTY:S600 (stop)  (order N = Nth placed)
+//   steps:   buy:QTY:L600 | sell:QTY:M600 (market, reference 600) | buy:QTY:S600 (stop) | buy:QTY:T600/602 (stop limit)  (order N = Nth placed)
 //            chg:N:PRICE   cxl:N   rel:N (RemoveDisabledOrder)   wait:SECS
 //   007 (the host's part): login=USER:PASSWORD [drm="HOST:PORT SHA1"] logs in first and ends if refused;
 //            a symbol "CATEGORY|EXCHANGE|NAME|YYYY/MM/DD|BIGPOINTVALUE|ROOT" is the host's symbol info (MCTPTools).
@@ -157,8 +157,10 @@ namespace HostExample
                     SNewOrder o = new SNewOrder();
                     o.Side_ = s[0] == "buy" ? OrderSide.Buy : OrderSide.Sell;
                     o.Quantity_ = int.Parse(s[1]);
-                    o.PType_ = s[2][0] == 'M' ? OrderPType.Market : s[2][0] == 'S' ? OrderPType.Stop : OrderPType.Limit;
-                    o.Price_ = double.Parse(s[2].Substring(1));
+                    o.PType_ = s[2][0] == 'M' ? OrderPType.Market : s[2][0] == 'S' ? OrderPType.Stop : s[2][0] == 'T' ? OrderPType.StopLimit : OrderPType.Limit;
+                    string[] prices = s[2].Substring(1).Split('/');
+                    o.Price_ = double.Parse(prices[0]);
+                    if (prices.Length > 1) o.StopLimitPrice_ = double.Parse(prices[1]);
                     o.EType_ = OrderEType.Entry;
                     o.APSymbolID_ = apSymbolID;
                     if (opts.TryGetValue("oacc", out v)) o.Acc_ = Acc(v, null);
